@@ -1,0 +1,4 @@
+namespace Common.MajorFeedback
+{
+  public enum FeedbackType  { Severe, Warning, Acceptable  };
+}

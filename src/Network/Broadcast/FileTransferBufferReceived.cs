@@ -1,0 +1,13 @@
+using System;
+
+namespace Common.Network.Broadcast
+{
+	[Serializable()]
+	public class FileTransferBufferReceived
+	{
+		public FileTransferBufferReceived()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Common.Network.Packets;
+
+namespace Common.Network.EventArgs
+{
+    public class HandshakeDoneEventArgs : SpecialNetworkEventArgs
+    {
+        internal HandshakeDoneEventArgs(NetworkManagerConnection client)
+            : base(client)
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Net.Sockets;
+using Common.Multiplayer.MPTypes;
+
+namespace Common.Network.EventArgs
+{
+    /// <summary>
+    /// Arguments for the trains current list event.
+    /// </summary>
+    public class TrainsCurrentEventArgs : SpecialNetworkEventArgs
+    {
+        private readonly Packets.TrainsCurrentPacket tcPacket;
+
+        internal TrainsCurrentEventArgs(Sockets.NetworkManagerConnection sender, Packets.TrainsCurrentPacket packet)
+            : base(sender)
+        {
+            // Set.
+            this.tcPacket = packet;
+        }
+
+        /// <summary>
+        /// The list of current trains.
+        /// </summary>
+        public TrainCurrent[] TrainsCurrent
+        {
+            get { return tcPacket.TrainsCurrent; }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Net.Sockets;
+using Common.Multiplayer.MPTypes;
+
+namespace Common.Network.EventArgs
+{
+    /// <summary>
+    /// Arguments for the vector train ID event.
+    /// </summary>
+    public class VectorTrainIDEventArgs : SpecialNetworkEventArgs
+    {
+        internal VectorTrainIDEventArgs(Sockets.NetworkManagerConnection sender, Packets.VectorTrainIDPacket packet)
+            : base(sender)
+        {
+            //Set.
+            this.TrainIDs = packet.TrainIDs;
+        }
+
+        /// <summary>
+        /// The vector train IDs with all the refreshed information.
+        /// </summary>
+        public TrainVectorID[] TrainIDs
+        {
+            get;
+            protected set;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using Common.IO;
+using Common.Multiplayer.MPTypes;
+
+namespace Common.Network.Packets
+{
+    public class GroupButtonUpdatePacket : INetworkPacket
+    {
+        public Common.Multiplayer.MPTypes.GroupButtonUpdate data;
+        public GroupButtonUpdatePacket(Common.Multiplayer.MPTypes.GroupButtonUpdate data)
+        {
+            this.data = data;
+        }
+
+        public GroupButtonUpdatePacket(StreamHelper stream)
+        {
+            int tmpValue;
+            var tmpCounters = new SerializableDictionary<string, int>();
+            stream.Read(out tmpValue);
+            for (int i = 0; i < tmpValue; i++)
+            {
+                string key = stream.ReadString();
+                int value = stream.ReadInt();
+                tmpCounters[key] = value;
+            }
+            var tmpLights = new SerializableDictionary<string, bool>();
+            stream.Read(out tmpValue);
+            for (int i = 0; i < tmpValue; i++)
+            {
+                string key = stream.ReadString();
+                bool value = stream.ReadBool();
+                tmpLights[key] = value;
+            }
+            data = new GroupButtonUpdate(tmpCounters, tmpLights);
+        }
+
+        void INetworkPacket.Deserialize(StreamHelper stream)
+        {
+            int tmpValue;
+            var tmpCounters = new SerializableDictionary<string, int>();
+            stream.Read(out tmpValue);
+            for (int i = 0; i < tmpValue; i++)
+            {
+                string key = stream.ReadString();
+                int value = stream.ReadInt();
+                tmpCounters[key] = value;
+            }
+            var tmpLights = new SerializableDictionary<string, bool>();
+            stream.Read(out tmpValue);
+            for (int i = 0; i < tmpValue; i++)
+            {
+                string key = stream.ReadString();
+                bool value = stream.ReadBool();
+                tmpLights[key] = value;
+            }
+            data = new GroupButtonUpdate(tmpCounters, tmpLights);
+        }
+
+        void INetworkPacket.Serialize(StreamHelper stream)
+        {
+            stream.Write(data.Counters.Count);
+            foreach (var opt in data.Counters)
+            {
+                stream.Write(opt.Key);
+                stream.Write(opt.Value);
+            }
+            stream.Write(data.Lights.Count);
+            foreach (var opt in data.Lights)
+            {
+                stream.Write(opt.Key);
+                stream.Write(opt.Value);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Common.Network.Packets
+{
+	public class Packet
+	{
+		public Packet()
+		{
+		}
+
+		internal Type Type
+		{
+			// Reports the runtime subclass, not Packet itself, so TypeName is the derived class's
+			// short name without its namespace.
+			get { return this.GetType(); }
+		}
+
+		internal string TypeName
+		{
+			get { return this.Type.Name; }
+		}
+	}
+}

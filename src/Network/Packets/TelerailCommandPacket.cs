@@ -1,0 +1,26 @@
+using Common.IO;
+using Common.Multiplayer.MPTypes;
+
+namespace Common.Network.Packets
+{
+    public class TelerailCommandPacket : INetworkPacket
+    {
+        internal TelerailCommandPacket(StreamHelper stream)
+        {
+            Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)(ulong)stream.ReadLong());
+        }
+        public TelerailCommandPacket(CommSystemCommand data)
+        {
+            this.Command = data;
+        }
+        public CommSystemCommand Command { get; protected set; }
+        void INetworkPacket.Deserialize(StreamHelper stream)
+        {
+            this.Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)(ulong)stream.ReadLong());
+        }
+        void INetworkPacket.Serialize(StreamHelper stream)
+        {
+            stream.Write((long)(ulong)Command.Pressed);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using Common.IO;
+
+namespace Common.Network.Packets
+{
+    public class TileUpdatePacket : INetworkPacket
+    {
+        public int X { get; set; }
+        public int Y { get; set; }
+        public byte[] Data { get; set; }
+
+        public TileUpdatePacket(int X, int Y, byte[] data)
+        {
+            this.X = X;
+            this.Y = Y;
+            this.Data = data;
+        }
+
+        public TileUpdatePacket(StreamHelper stream)
+        {
+            X = stream.ReadInt();
+            Y = stream.ReadInt();
+            int count = stream.ReadInt();
+            if (count < 0)
+                count = 0;
+            Data = new byte[count];
+            stream.Read(Data);
+        }
+
+        void INetworkPacket.Deserialize(StreamHelper stream)
+        {
+            X = stream.ReadInt();
+            Y = stream.ReadInt();
+            int count = stream.ReadInt();
+            if (count < 0)
+                count = 0;
+            Data = new byte[count];
+            stream.Read(Data);
+        }
+
+        void INetworkPacket.Serialize(StreamHelper stream)
+        {
+            stream.Write(X);
+            stream.Write(Y);
+            stream.Write(Data.Length);
+            stream.Write(Data);
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using Common.Multiplayer.MPTypes;
+
+namespace Common.Network.Packets
+{
+	public class VectorTrainIDPacket : INetworkPacket
+	{
+		#region Internal Constructors
+		internal VectorTrainIDPacket(Common.IO.StreamHelper stream)
+		{
+			Int32 count = stream.ReadInt();
+			#region Validation
+			if (count < 0)
+			{
+				count = 0;
+			}
+			#endregion
+
+			List<TrainVectorID> trainIDs = new List<TrainVectorID>();
+			for (int i = 0; i < count; i++)
+			{
+				TrainVectorID trainID = new TrainVectorID();
+				trainID.number = stream.ReadString();
+				trainID.X = stream.ReadShort();
+				trainID.Y = stream.ReadShort();
+				trainID.blink = stream.ReadBool();
+				trainIDs.Add(trainID);
+			}
+			TrainIDs = trainIDs.ToArray();
+		}
+		#endregion
+
+		#region Public Constructors
+		public VectorTrainIDPacket(List<TrainVectorID> TrainIDs)
+		{
+			this.TrainIDs = TrainIDs.ToArray();
+		}
+		#endregion
+
+		#region Public Properties
+		public TrainVectorID[] TrainIDs { get; protected set; }
+		#endregion
+
+		#region INetwork Packet Members
+
+		void INetworkPacket.Deserialize(Common.IO.StreamHelper stream)
+		{
+			Int32 count = stream.ReadInt();
+			#region Validation
+			if (count < 0)
+			{
+				count = 0;
+			}
+			#endregion
+
+			List<TrainVectorID> trainIDs = new List<TrainVectorID>();
+			for (int i = 0; i < count; i++)
+			{
+				TrainVectorID trainID = new TrainVectorID();
+				trainID.number = stream.ReadString();
+				trainID.X = stream.ReadShort();
+				trainID.Y = stream.ReadShort();
+				trainID.blink = stream.ReadBool();
+				trainIDs.Add(trainID);
+			}
+			TrainIDs = trainIDs.ToArray();
+		}
+
+		void INetworkPacket.Serialize(Common.IO.StreamHelper stream)
+		{
+			stream.Write(TrainIDs.Length);
+
+			foreach (TrainVectorID trainIDs in TrainIDs)
+			{
+				stream.Write(trainIDs.number ?? "");
+				stream.Write(trainIDs.X);
+				stream.Write(trainIDs.Y);
+				stream.Write(trainIDs.blink);
+			}
+		}
+
+		#endregion
+	}
+}
