@@ -61,5 +61,4 @@ namespace Common.Debug
         #endregion
     }
 
-    public delegate void LogUpdate(object sender, string value);
 }

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Xml;
 using Common.Network.Packets;
-using Common.Network.Packets.Utility;
-using MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Multiplayer
 {

@@ -4,7 +4,6 @@ using Common;
 using Common.Network.Connection;
 using Common.Network.EventArgs;
 using Common.Network.Packets;
-using Orts.Client;
 
 namespace Common.Network
 {

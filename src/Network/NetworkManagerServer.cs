@@ -925,7 +925,7 @@ namespace Common.Network
                         // only set when ConfirmClientHandshake accepted the handshake. A
                         // HandshakeDone without them closes the connection rather than trusting
                         // it.
-                        if (sender.ClientType != ClientTypes.None && !string.IsNullOrEmpty(sender.Username))
+                        if (sender.ClientType != ClientTypes.Unknown && !string.IsNullOrEmpty(sender.Username))
                         {
                             sender.Authenticated = true;
                             InvokeClientHandshakeDoneEvent(new HandshakeDoneEventArgs(sender));

@@ -6,7 +6,6 @@ using Common.Helpers;
 using System.Drawing;
 using System.ComponentModel;
 using System.Collections.Generic;
-using Common.UserInterface;
 
 namespace Common.Multiplayer.Forms
 {

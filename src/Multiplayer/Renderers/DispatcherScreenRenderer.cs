@@ -175,7 +175,7 @@ namespace Common.Multiplayer.Renderers
             Time.Value=currTime.ToString( "HH:mm" );
             // The future side is always made negative: future 10 and future -10 both pass -10 to
             // PlusMinus.
-            Window.Value=StringHelper.PlusMinus( history )+"/"+StringHelper.PlusMinus( Math.Abs( future )*-1 );
+            Window.Value=StringHelper.PlusMinus( history )+"/"+StringHelper.PlusMinus( System.Math.Abs( future )*-1 );
 
             // Clearing first stops rows from a previous, longer list from staying on screen.
             ClearItems();

@@ -2,7 +2,7 @@ using System;
 
 namespace Common.Network.Broadcast
 {
-	class IxrefenCommandEventArgs : EventArgs
+	class IxrefenCommandEventArgs : System.EventArgs
 	{
 		#region Members
 

@@ -1,5 +1,5 @@
 using Common.Network.Packets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {

@@ -1,6 +1,6 @@
 using Common.Network.Packets;
 using System.Collections.Generic;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using Common.Network.Packets;
 
 namespace Common.Network.EventArgs

@@ -1,6 +1,6 @@
 using System;
 using Common.Network.Packets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using System.Collections.Generic;
 
 namespace Common.Network.EventArgs

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using Common.Network.Packets;
 
 namespace Common.Network.EventArgs

@@ -1,4 +1,4 @@
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using Common.Network.Packets;
 
 namespace Common.Network.EventArgs

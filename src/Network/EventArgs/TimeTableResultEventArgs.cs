@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {
@@ -11,7 +11,7 @@ namespace Common.Network.EventArgs
     {
         private Packets.TimeTableResultPacket ttrPacket;
 
-        internal TimeTableResultEventArgs(Sockets.NetworkManagerConnection sender, Packets.TimeTableResultPacket packet) : base(sender)
+        internal TimeTableResultEventArgs(NetworkManagerConnection sender, Packets.TimeTableResultPacket packet) : base(sender)
         {
             // Set.
             this.ttrPacket = packet;

@@ -7,7 +7,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class TimeTableSearchEventArgs : SpecialNetworkEventArgs
     {
-        internal TimeTableSearchEventArgs(Sockets.NetworkManagerConnection sender, Packets.TimeTableSearchPacket packet) : base(sender)
+        internal TimeTableSearchEventArgs(NetworkManagerConnection sender, Packets.TimeTableSearchPacket packet) : base(sender)
         {
             //Set.
             this.TrainID = packet.TrainID;

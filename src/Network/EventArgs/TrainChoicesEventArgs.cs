@@ -1,6 +1,6 @@
 using System;
 using System.Net.Sockets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {
@@ -9,7 +9,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class TrainChoicesEventArgs : SpecialNetworkEventArgs
     {
-        internal TrainChoicesEventArgs(Sockets.NetworkManagerConnection sender, Packets.TrainChoicesPacket packet) : base(sender)
+        internal TrainChoicesEventArgs(NetworkManagerConnection sender, Packets.TrainChoicesPacket packet) : base(sender)
         {
             // Set.
             this.ButtonID = packet.ButtonID;

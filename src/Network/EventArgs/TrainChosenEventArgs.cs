@@ -7,7 +7,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class TrainChosenEventArgs : SpecialNetworkEventArgs
     {
-        internal TrainChosenEventArgs(Sockets.NetworkManagerConnection socket, Packets.TrainChosenPacket packet) : base(socket)
+        internal TrainChosenEventArgs(NetworkManagerConnection socket, Packets.TrainChosenPacket packet) : base(socket)
         {
             // Set.
             this.ButtonID = packet.ButtonID;

@@ -7,7 +7,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class TrainIDListUpdateEventArgs : SpecialNetworkEventArgs
     {
-        internal TrainIDListUpdateEventArgs(Sockets.NetworkManagerConnection sender, Packets.TrainIDListUpdatePacket packet)
+        internal TrainIDListUpdateEventArgs(NetworkManagerConnection sender, Packets.TrainIDListUpdatePacket packet)
             : base(sender)
         {
             // Set.

@@ -1,5 +1,5 @@
 using System.Net.Sockets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {
@@ -10,7 +10,7 @@ namespace Common.Network.EventArgs
     {
         private readonly Packets.TrainsCurrentPacket tcPacket;
 
-        internal TrainsCurrentEventArgs(Sockets.NetworkManagerConnection sender, Packets.TrainsCurrentPacket packet)
+        internal TrainsCurrentEventArgs(NetworkManagerConnection sender, Packets.TrainsCurrentPacket packet)
             : base(sender)
         {
             // Set.

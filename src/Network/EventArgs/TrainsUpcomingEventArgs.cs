@@ -1,5 +1,5 @@
 using System.Net.Sockets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {
@@ -10,7 +10,7 @@ namespace Common.Network.EventArgs
     {
         private readonly Packets.TrainsUpcomingPacket tuPacket;
 
-        internal TrainsUpcomingEventArgs(Sockets.NetworkManagerConnection sender, Packets.TrainsUpcomingPacket packet)
+        internal TrainsUpcomingEventArgs(NetworkManagerConnection sender, Packets.TrainsUpcomingPacket packet)
             : base(sender)
         {
             // Set.

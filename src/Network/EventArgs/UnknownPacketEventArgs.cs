@@ -8,7 +8,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class UnknownPacketEventArgs : SpecialNetworkEventArgs
     {
-        internal UnknownPacketEventArgs(Sockets.NetworkManagerConnection client, INetworkPacket unknownpacket) : base (client)
+        internal UnknownPacketEventArgs(NetworkManagerConnection client, INetworkPacket unknownpacket) : base (client)
         {
             //Set.
             this.Packet = unknownpacket;

@@ -1,5 +1,5 @@
 using System.Net.Sockets;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.EventArgs
 {
@@ -8,7 +8,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class VectorTrainIDEventArgs : SpecialNetworkEventArgs
     {
-        internal VectorTrainIDEventArgs(Sockets.NetworkManagerConnection sender, Packets.VectorTrainIDPacket packet)
+        internal VectorTrainIDEventArgs(NetworkManagerConnection sender, Packets.VectorTrainIDPacket packet)
             : base(sender)
         {
             //Set.

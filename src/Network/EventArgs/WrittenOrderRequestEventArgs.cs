@@ -11,7 +11,7 @@ namespace Common.Network.EventArgs
         /// <summary>
         /// Creates a new instance of the class.
         /// </summary>
-        public WrittenOrderRequestEventArgs(Sockets.NetworkManagerConnection sender, WrittenOrderRequestPacket packet) : base(sender)
+        public WrittenOrderRequestEventArgs(NetworkManagerConnection sender, WrittenOrderRequestPacket packet) : base(sender)
         {
             // Set.
             this.Data = packet;

@@ -8,7 +8,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class WrittenOrderResultEventArgs : NetworkEventArgs
     {
-        internal WrittenOrderResultEventArgs(Sockets.NetworkManagerConnection sender, WrittenOrderResultPacket packet) : base(sender)
+        internal WrittenOrderResultEventArgs(NetworkManagerConnection sender, WrittenOrderResultPacket packet) : base(sender)
         {
             // Set.
             this.Data = packet;

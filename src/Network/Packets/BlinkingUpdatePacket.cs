@@ -4,7 +4,7 @@ using System;
 using Common.IO;
 
 namespace Common.Network.Packets {
-	using Common.Multiplayer.MPTypes;
+	using static Common.Multiplayer.MPTypes;
 	/// <summary>
 	/// This is a packet containining blinking control information.
 	///</summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Common.IO;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.Packets
 {

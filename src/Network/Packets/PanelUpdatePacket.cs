@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Common.IO;
-using Common.Multiplayer.MPTypes;
-using XmlUtilities=Common.Xml.XmlUtilities;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.Packets
 {

@@ -2,7 +2,7 @@ using System;
 
 using Common.IO;
 
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 
 namespace Common.Network.Packets {

@@ -1,5 +1,5 @@
 using Common.IO;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.Packets
 {

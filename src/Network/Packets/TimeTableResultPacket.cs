@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using System.Drawing;
 
 namespace Common.Network.Packets

@@ -1,5 +1,5 @@
 using Common.Multiplayer;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 using System;
 
 namespace Common.Network.Packets

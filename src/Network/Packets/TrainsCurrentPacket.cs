@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.Packets
 {

@@ -1,7 +1,7 @@
 using Common.IO;
 
 namespace Common.Network.Packets {
-	using Common.Multiplayer.MPTypes;
+	using static Common.Multiplayer.MPTypes;
 	/// <summary>
 	/// This is a packet containining numeric values to be place on vector blocks.
 	/// </summary>

@@ -1,5 +1,5 @@
 using System;
-using Common.Multiplayer.MPTypes;
+using static Common.Multiplayer.MPTypes;
 
 namespace Common.Network.Packets
 {

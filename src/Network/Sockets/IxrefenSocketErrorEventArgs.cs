@@ -12,7 +12,7 @@ namespace Common.Network.Sockets
 	/// <summary>
 	/// Error informations for the OnError event.
 	/// </summary>
-	public class IxrefenSocketErrorEventArgs : EventArgs
+	public class IxrefenSocketErrorEventArgs : System.EventArgs
 	{
 		/// <summary>
 		/// The exception that triggered OnError event.

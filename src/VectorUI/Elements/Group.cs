@@ -8,9 +8,6 @@ using System.Runtime.Serialization;
 namespace Common.VectorUI.Elements
 {
     [Serializable]
-    public delegate void AfterDrawGroup(object sender, System.Drawing.Graphics g);
-    public delegate void BeforeDrawGroup(object sender, System.Drawing.Graphics g);
-    [Serializable]
     public class Group : ISerializable
     {
         #region Variable

@@ -154,18 +154,6 @@ namespace Common.svgops.Elements
 		public Group Grp { get; set; }
 	}
 
-	public class Ellipse : Element
-	{
-		public Ellipse(SVGraphic graphic, Group grp, PointF Location, SizeF Size) : base(graphic, grp)
-		{
-			this.Size = Size;
-			this.Location = Location;
-		}
-
-		public PointF Location { get; set; }
-		public SizeF Size { get; set; }
-	}
-
 	public class Rect : Element
 	{
 		private RectangleF rectangle;

@@ -7,8 +7,8 @@ namespace Common.svgops.Elements
  public class Ellipse : Element
  {
   public Ellipse(SVGraphic graphic, Group grp,
-   System.Drawing.SizeF size,
-   System.Drawing.PointF location)
+   System.Drawing.PointF location,
+   System.Drawing.SizeF size)
    : base(graphic, grp)
   {
    this.Size = size;

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace Common.Widgets
+{
+    public class SuperListView : ListView
+    {
+    }
+}
