@@ -19,5 +19,13 @@ namespace Common.Network.Packets
 		{
 			get { return this.Type.Name; }
 		}
+
+		/// <summary>
+		/// Writes the packet's fields after its type name; a packet type overrides it to write
+		/// what its StreamHelper constructor reads back.
+		/// </summary>
+		internal virtual void WriteBytesTo(Common.Helpers.StreamHelper stream)
+		{
+		}
 	}
 }
