@@ -257,6 +257,7 @@ namespace Common.Wrappers
                 // DirectX uses A = 40 lambda - 4000
                 volume = 40 * value - 4000;
                 RememberVolume = volume;
+                if (mute) volume = MUTEVOLUME;
                 // Adjust the volume of any currently playing sounds
                 SetVolumeCurrentlyPlaying(volume);
             }
