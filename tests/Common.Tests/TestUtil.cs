@@ -39,33 +39,45 @@ namespace Common.Tests
             PumpUntil(() => false, milliseconds);
         }
 
+        private static readonly BlockingCollection<Action<Control>> uiWork = new BlockingCollection<Action<Control>>();
+        private static Thread uiThread;
+
         /// <summary>
-        /// Runs action on a new STA thread that has a WindowsFormsSynchronizationContext and a
-        /// created Control, rethrowing what it throws.
+        /// Runs action on the one STA thread that all tests share (Mono's Windows Forms
+        /// synchronization context belongs to the first thread that makes one), with its created
+        /// Control and WindowsFormsSynchronizationContext, rethrowing what it throws.
         /// </summary>
         public static void OnUiThread(Action<Control> action)
         {
-            Exception error = null;
-            Thread thread = new Thread(() =>
+            lock (uiWork)
             {
-                try
+                if (uiThread == null)
                 {
-                    using (Control owner = new Control())
+                    uiThread = new Thread(() =>
                     {
+                        Control owner = new Control();
                         owner.CreateControl();
                         IntPtr handle = owner.Handle;
                         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                        action(owner);
-                    }
+                        foreach (Action<Control> work in uiWork.GetConsumingEnumerable())
+                        {
+                            work(owner);
+                        }
+                    });
+                    uiThread.IsBackground = true;
+                    uiThread.SetApartmentState(ApartmentState.STA);
+                    uiThread.Start();
                 }
-                catch (Exception e)
-                {
-                    error = e;
-                }
+            }
+            Exception error = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            uiWork.Add(owner =>
+            {
+                try { action(owner); }
+                catch (Exception e) { error = e; }
+                finally { done.Set(); }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            if (!thread.Join(120000)) throw new TimeoutException("UI thread did not finish");
+            if (!done.WaitOne(180000)) throw new TimeoutException("UI thread did not finish");
             if (error != null) throw new Exception("On the UI thread: " + error.Message, error);
         }
 
