@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Collections.Generic;
 using Common.Debug;
 using Common.Network.Broadcast;
+using IxrefenSocketErrorEventArgs = Common.Network.Sockets.IxrefenSocketErrorEventArgs;
 
 namespace Common.Network
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using System.Web.UI.WebControls;
+using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
+using Common.Network.Sockets;
 
 namespace Common.Network.Broadcast
 {
@@ -18,8 +19,8 @@ namespace Common.Network.Broadcast
 
 		protected void ProcessAvailableData(object sender, IxrefenSocketErrorEventArgs seea)
 		{
-			byte[] byCommand = base.Receive();
-			if (byCommand != null)
+			byte[] byCommand;
+			while ((byCommand = base.Receive()) != null)
 			{
 				string strCommand = "";
 

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.IO;
+using Common.Network.Sockets;
 using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -206,6 +207,7 @@ namespace Common.Network.Broadcast
 				ChangeState(sasAsyncState, IxrefenSocketState.Connected);
 				sasAsyncState.Socket.BeginReceive(sasAsyncState.IncomingBuffer, 0, sasAsyncState.IncomingBuffer.Length,
 					SocketFlags.None, new AsyncCallback(ReceiveCallback), sasAsyncState);
+				SignalSessionConnected(null);
 			}
 			catch (Exception)
 			{

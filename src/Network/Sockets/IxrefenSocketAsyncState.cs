@@ -139,6 +139,18 @@ namespace Common.Network.Sockets
 			set { socketState = value; }
 		}
 		/// <summary>
+		/// The object Lock() locks, for lock statements.
+		/// </summary>
+		public object Locker
+		{
+			get { return this; }
+		}
+
+		public string Address { get; set; }
+
+		public int Port { get; set; }
+
+		/// <summary>
 		/// Method to lock this state instance for other threads.
 		/// </summary>
 		public void Lock()
