@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Rss;
 using Xunit;
@@ -12,25 +11,10 @@ namespace Common.Tests
 {
     public class RssTests
     {
-        /// <summary>
-        /// Mono's WindowsFormsSynchronizationContext posts through one static control made on the
-        /// first thread that used it, so on a later test's UI thread BackgroundWorker's completion
-        /// never arrives. This context posts through the test's own control instead.
-        /// </summary>
-        private class ControlContext : SynchronizationContext
-        {
-            private readonly Control control;
-            public ControlContext(Control control) { this.control = control; }
-            public override void Post(SendOrPostCallback d, object state) { control.BeginInvoke(d, state); }
-            public override void Send(SendOrPostCallback d, object state) { control.Invoke(d, state); }
-        }
-
         private static global::RssFeedList.RssFeedList NewFeedList(Control owner)
         {
             var list = new global::RssFeedList.RssFeedList();
             owner.Controls.Add(list);
-            // Set after the control is made: making a control puts Mono's context back.
-            SynchronizationContext.SetSynchronizationContext(new ControlContext(owner));
             return list;
         }
 
