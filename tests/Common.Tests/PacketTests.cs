@@ -14,10 +14,16 @@ using Xunit;
 
 namespace Common.Tests
 {
+    [Collection("Network")]
     public class PacketTests
     {
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private int counter;
+
+        public PacketTests()
+        {
+            FirstControlThread.Start();
+        }
 
         [Fact]
         public void EveryPacketTypeSurvivesSerializeAndDeserialize()

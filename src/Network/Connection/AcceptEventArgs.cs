@@ -19,6 +19,17 @@ namespace Common.Network.Connection
             : base(state)
         {
             this.soSocket = state.IncomingHandle;
+            this.RemoteAddress = String.Empty;
+            if (this.soSocket != null)
+            {
+                try
+                {
+                    this.RemoteAddress = ((IPEndPoint)this.soSocket.RemoteEndPoint).Address.ToString();
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         public Boolean CanAccept
@@ -26,21 +37,10 @@ namespace Common.Network.Connection
             get { return this.soSocket != null && !this.bHandled; }
         }
 
-        public String RemoteAddress
-        {
-            get
-            {
-                try
-                {
-                    IPEndPoint ep = this.soSocket != null ? this.soSocket.RemoteEndPoint as IPEndPoint : null;
-                    return ep != null ? ep.Address.ToString() : String.Empty;
-                }
-                catch (Exception)
-                {
-                    return String.Empty;
-                }
-            }
-        }
+        /// <summary>
+        /// Gets the address of the remote end, also after Refuse closed the socket.
+        /// </summary>
+        public String RemoteAddress { get; private set; }
 
         /// <summary>
         /// Hands the incoming socket over to the caller.

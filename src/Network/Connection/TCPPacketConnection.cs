@@ -28,6 +28,7 @@ namespace Common.Network.Connection
         protected sealed override void OnReceivingStateUpdate(object sender, System.EventArgs e)
         {
             AsyncNetworkState state = (AsyncNetworkState)sender;
+            this.BytesReceived += state.Count;
             if (state.Active)
             {
                 if (shReceiveStream == null)
