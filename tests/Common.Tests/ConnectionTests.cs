@@ -18,8 +18,8 @@ namespace Common.Tests
 {
     // NetworkManager's constructor registers the packet types in a static list; the classes that
     // build managers run one after the other.
-    [CollectionDefinition("Network")]
-    public class NetworkCollection { }
+    [CollectionDefinition("NetworkManagers")]
+    public class NetworkManagersCollection { }
 
     /// <summary>
     /// Under Mono every WindowsFormsSynchronizationContext posts through one control, made on the
@@ -46,7 +46,7 @@ namespace Common.Tests
         public static void Start() { }
     }
 
-    [Collection("Network")]
+    [Collection("NetworkManagers")]
     public class ConnectionTests
     {
         public ConnectionTests()

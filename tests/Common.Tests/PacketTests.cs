@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Common.Tests
 {
-    [Collection("Network")]
+    [Collection("NetworkManagers")]
     public class PacketTests
     {
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
