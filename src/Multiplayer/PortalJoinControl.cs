@@ -39,8 +39,7 @@ namespace Common.Multiplayer
             URL="http://localhost/lineops/server.php";
             APIKey="YOUR-API-KEY";
 
-            // The query receives the URL and APIKey values current at this point; later
-            // assignments to the properties are not passed on to it.
+            // Query() passes the URL and APIKey current at that time on to the query.
             query=new PortalQuery( URL );
             query.APIkey=APIKey;
             query.updatePortalInformation+=new OnUpdatePortalInformation( query_updatePortalInformation );
@@ -52,6 +51,8 @@ namespace Common.Multiplayer
             // Every exception from starting the query is swallowed, so a failed start leaves the
             // current list untouched.
             try {
+                query.URL=URL;
+                query.APIkey=APIKey;
                 query.BeginQuery();
             }
             catch (WebException) { }

@@ -21,6 +21,7 @@ namespace Common.Multiplayer
         public event OnUpdatePortalInformation updatePortalInformation = delegate(List<PortalInfo> p) { };
 
         public string APIkey { get; set; }
+        public string URL { get { return queryBaseUrl; } set { queryBaseUrl = value; } }
 
         public PortalQuery(string url)
         {
