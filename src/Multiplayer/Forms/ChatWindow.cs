@@ -35,7 +35,8 @@ namespace Common.Multiplayer.Forms
             receiveBox.SelectionLength=0;
             if (!string.IsNullOrEmpty( sender )) {
                 Font font = receiveBox.SelectionFont;
-                using ( Font newFont = new Font( font.FontFamily,font.Size,FontStyle.Bold ) ) {
+                // Not disposed: the box goes on drawing the appended text with this font.
+                { Font newFont = new Font( font.FontFamily,font.Size,FontStyle.Bold );
                     receiveBox.SelectionFont=newFont;
                     receiveBox.AppendText( sender+":\r\n" );
                 }
@@ -49,7 +50,7 @@ namespace Common.Multiplayer.Forms
                 }
             } else if (!string.IsNullOrEmpty(text)) {
                 Font font = receiveBox.SelectionFont;
-                using (Font newFont=new Font( font.FontFamily,font.Size,FontStyle.Bold )) {
+                { Font newFont=new Font( font.FontFamily,font.Size,FontStyle.Bold );
                     receiveBox.SelectionColor=SystemColors.GrayText;
                     receiveBox.SelectionFont=newFont;
                     receiveBox.AppendText( text+"\r\n" );
