@@ -63,7 +63,7 @@ namespace Common.Tests
                     List<string> got = new List<string>();
                     client.TrainsCurrent += (s, e) => slave.SetCurrentTrains(e.TrainsCurrent);
                     client.DispatcherItemsUpdate += (s, e) => slave.SetDispatcherItems(e.Index, e.Items, e.Properties);
-                    client.TrainIDListUpdate += (s, e) => slave.ProcessTrainIDUpdate(e);
+                    client.TrainIDListUpdate += (s, e) => { slave.ProcessTrainIDUpdate(e); got.Add("ids " + string.Join(",", slave.KnownTrainIDs)); };
                     client.SimObjBulkUpdate += (s, e) => got.Add("bulk " + string.Join(",", e.Tracks.Select(t => t.Name + "=" + t.Occupied)));
                     slave.onCurrentTrainsChanged += () => got.Add("trains " + string.Join(",", slave.CurrentTrains.Select(t => t.trainID + "+" + t.delay)));
                     slave.onDispatcherItemsChanged += index => got.Add("board " + index + " " + slave.GetDispatcherItems(index).Single().trainID + " " + slave.DispatcherProps[index].line0);
@@ -91,9 +91,9 @@ namespace Common.Tests
 
                     string[] expected =
                     {
-                        "trains IC 1+0,RE 2+5", "trains RE 2+7,IC 1+0", "bulk T2=False,T1=False", "bulk ", "board 3 IC 1 line0",
+                        "trains IC 1+0,RE 2+5", "trains RE 2+7,IC 1+0", "bulk T2=False,T1=False", "bulk ", "board 3 IC 1 line0", "ids IC 1", "ids IC 1,RE 2", "ids IC 1",
                     };
-                    Assert.True(TestUtil.PumpUntil(() => got.Count >= expected.Length && slave.KnownTrainIDs.SequenceEqual(new[] { "IC 1" })), string.Join(" | ", got));
+                    Assert.True(TestUtil.PumpUntil(() => got.Count >= expected.Length), string.Join(" | ", got));
                     TestUtil.Pump(200);
                     Assert.Equal(expected, got);
 
