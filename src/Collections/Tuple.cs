@@ -18,7 +18,7 @@ namespace Common.Collections
         public override bool Equals(object obj)
         {
             Tuple<T1, T2> other = obj as Tuple<T1, T2>;
-            if (other == null)
+            if ((object)other == null)
                 return false;
             if (other.Item1.Equals(Item1))
             {

@@ -39,7 +39,8 @@ namespace Common.Debug
 
         public override string ToString()
         {
-            return encoding.GetString(stream.ToArray());
+            // Read back through a StreamReader, which drops the byte order mark the writer put first.
+            return new StreamReader(new MemoryStream(stream.ToArray()), encoding).ReadToEnd();
         }
 
         private string FormattedDate()

@@ -118,7 +118,8 @@ namespace Common.Helpers
 
         /// <summary>
         /// Fires time change on each new whole second, new minute when the minute of day advances
-        /// or wraps from 59 to 0, and new day when the day of year advances or wraps from 365 to 1.
+        /// or wraps from 1439 (23:59) to 0, and new day when the day of year advances or wraps from
+        /// the year's last day (365 or 366) to 1.
         /// </summary>
         private void TriggerChanges(DateTime old)
         {
@@ -128,11 +129,11 @@ namespace Common.Helpers
             {
                 OnTimeChange(new TimeChangeEventArgs(currentDateTime)); 
             }
-            if (!(((int)(old.TimeOfDay.TotalMinutes)   >= (int)(currentDateTime.TimeOfDay.TotalMinutes)) && !((int)(old.TimeOfDay.TotalMinutes)  == 59 && (int)(currentDateTime.TimeOfDay.TotalMinutes) == 0)))
+            if (!(((int)(old.TimeOfDay.TotalMinutes)   >= (int)(currentDateTime.TimeOfDay.TotalMinutes)) && !((int)(old.TimeOfDay.TotalMinutes)  == 1439 && (int)(currentDateTime.TimeOfDay.TotalMinutes) == 0)))
             {
                 if (onNewMinute != null) onNewMinute(this);
             }
-            if (!(((int)(old.Date.DayOfYear)   >= (int)(currentDateTime.Date.DayOfYear)) && !((int)(old.Date.DayOfYear)   == 365 && (int)(currentDateTime.Date.DayOfYear) == 1)))
+            if (!(((int)(old.Date.DayOfYear)   >= (int)(currentDateTime.Date.DayOfYear)) && !((int)(old.Date.DayOfYear)   >= 365 && (int)(currentDateTime.Date.DayOfYear) == 1)))
             {
                 if (onNewDay != null) onNewDay(this); 
             }
