@@ -47,8 +47,8 @@ namespace Common.svgops
    {
     return System.Drawing.Color.Transparent;
    }
-   // Drops the first character and reads the rest as a hexadecimal ARGB integer.
-   return System.Drawing.Color.FromArgb(Convert.ToInt32(p.Substring(1), 16));
+   // Drops the first character and reads the rest as hexadecimal RGB, with alpha forced to 255.
+   return System.Drawing.Color.FromArgb(255, System.Drawing.Color.FromArgb(Convert.ToInt32(p.Substring(1), 16)));
   }
 
   internal static PointF Matrix(string p, float scaleFactor)

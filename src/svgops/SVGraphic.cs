@@ -362,7 +362,7 @@ namespace Common.svgops
                             fillColor = Parse.Color(groupChildElement.Attributes["fill"].Value);
                         }
 
-                        group.Elements.Add(new Rect(this, group, Parse.Rect(groupChildElement, scaleFactor)));
+                        group.Elements.Add(new Rect(this, group, Parse.Rect(groupChildElement, scaleFactor)) { Fill = fillColor });
                     }
                     if (groupChildElement.Name == "text")
                     {
