@@ -10,6 +10,12 @@ using Xunit;
 
 namespace Common.Tests
 {
+    // Under Mono, libgdiplus text drawing and Windows Forms on several threads at once go wrong
+    // (nothing drawn, or a hang), so these tests run alone, after the parallel ones.
+    [CollectionDefinition("Drawing", DisableParallelization = true)]
+    public class DrawingCollection { }
+
+    [Collection("Drawing")]
     public class DrawingTests
     {
         internal static XmlDocument Doc(string xml)
