@@ -206,6 +206,47 @@ namespace Common.Tests
             }
         }
 
+        private class Chat : ChatWindow
+        {
+            public Chat() : base(SystemIcons.Application) { }
+            public void PressEnter() { ProcessDialogKey(Keys.Enter); }
+        }
+
+        [Fact]
+        public void ChatWindowSendsTheTypedLineOnEnterOrSendAndShowsAddedText()
+        {
+            TestUtil.OnUiThread(() =>
+            {
+                using (Chat chat = new Chat())
+                {
+                    string sent = null;
+                    chat.onSendMessage += text => sent = text;
+                    chat.Show();
+                    chat.sendBox.Text = "  hello  ";
+                    chat.PressEnter();
+                    Assert.Equal("hello", sent);
+                    Assert.Equal("", chat.sendBox.Text);
+                    Button send = (Button)chat.Controls["sendButton"];
+                    Assert.Equal("Send", send.Text);
+                    chat.sendBox.Text = "again";
+                    send.PerformClick();
+                    Assert.Equal("again", sent);
+                    sent = null;
+                    chat.sendBox.Text = "   ";
+                    send.PerformClick();
+                    Assert.Null(sent);
+
+                    chat.AddText("alice", "hi there");
+                    chat.AddText(null, "bob joined");
+                    Assert.Equal("alice:\nhi there\nbob joined\n", chat.Controls["receiveBox"].Text.Replace("\r\n", "\n"));
+                    // Painting the added text must not fail (a failure closes the window).
+                    chat.Refresh();
+                    TestUtil.Pump(300);
+                    Assert.True(chat.Visible);
+                }
+            });
+        }
+
         private static string DispatcherTemplate()
         {
             StringBuilder svg = new StringBuilder("<svg width='900px' height='560px'><g id='DYNAMIC'>");
