@@ -49,6 +49,7 @@ namespace Common.Tests
                 box.SelectedIndex = 1;
                 Assert.Equal("About Second", description);
                 Assert.Equal(new DateTime(2021, 3, 2, 9, 30, 0), date);
+                list.Dispose();
             });
         }
 
@@ -66,6 +67,7 @@ namespace Common.Tests
                 // The error placeholder is 48x48, the waiting frames 32x32.
                 Assert.Equal(new Size(48, 48), icon.Image.Size);
                 Assert.Null(list.Channel);
+                list.Dispose();
             });
         }
 
