@@ -144,6 +144,8 @@ namespace Common.Tests
                     Assert.StartsWith("True", check(new PortCheck(url, ConnectNumber.CreateShort(IPAddress.Loopback, openPort))));
                     Assert.StartsWith("False ERROR", check(new PortCheck(url, "127.0.0.1", closedPort)));
                     Assert.StartsWith("False ERROR", check(new PortCheck(url, ConnectNumber.CreateShort(IPAddress.Loopback, closedPort))));
+                    // No checker at all: the transport error is the detail.
+                    Assert.NotEqual("False ", check(new PortCheck("http://127.0.0.1:" + closedPort + "/portcheck.php", "127.0.0.1", openPort)));
                 });
             open.Stop();
         }
