@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using Common.Multiplayer;
+using Common.Multiplayer.Forms;
 using Common.Network;
 using Common.Network.Advertising;
 using Common.Network.Simplification;
@@ -89,7 +91,7 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void PortalQueryReportsThePortalEntries()
+        public void PortalQueryAndPortalJoinControlReportThePortalEntries()
         {
             using (Services services = new Services(FreePort()))
                 TestUtil.OnUiThread(() =>
@@ -102,11 +104,19 @@ namespace Common.Tests
                     Assert.True(TestUtil.PumpUntil(() => entries != null));
                     Assert.Equal("Sim P1", entries.Single().Application + " " + entries.Single().ServerCode);
                     query.Dispose();
+
+                    using (PortalJoinControl join = new PortalJoinControl { URL = services.BaseUrl + "/portal.php", APIKey = "KEY" })
+                    {
+                        ListView list = join.Controls.OfType<ListView>().Single();
+                        join.Query();
+                        Assert.True(TestUtil.PumpUntil(() => list.Items.Count > 0));
+                        Assert.Equal("Sim", list.Items[0].Text);
+                    }
                 });
         }
 
         [Fact]
-        public void WhatIsMyIPReportsTheCallersAddress()
+        public void WhatIsMyIPAndIPHelpFormDetectTheCallersAddress()
         {
             using (Services services = new Services(FreePort()))
                 TestUtil.OnUiThread(() =>
@@ -118,6 +128,16 @@ namespace Common.Tests
                     Assert.True(TestUtil.PumpUntil(() => address != null));
                     Assert.Equal(IPAddress.Loopback, address);
                     lookup.Dispose();
+
+                    using (IPHelpForm form = new IPHelpForm(SystemIcons.Application, services.BaseUrl + "/ip.php"))
+                    {
+                        form.Show();
+                        ((Button)form.Controls["detectButton"]).PerformClick();
+                        Assert.True(TestUtil.PumpUntil(() => form.Controls["wanIPLabel"].Text == "127.0.0.1"));
+                        ((Button)form.Controls["wanUseButton"]).PerformClick();
+                        Assert.Equal("127.0.0.1", form.IPAddress);
+                        Assert.Equal(DialogResult.OK, form.DialogResult);
+                    }
                 });
         }
 
