@@ -24,19 +24,10 @@ namespace Common.Tests
     [Collection("NetworkManagers")]
     public class ConnectionTests
     {
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>A server on a free loopback port that accepts every user but "bad".</summary>
         private static NetworkManagerServer StartServer(Control owner, uint maxClients)
         {
-            NetworkManagerServer server = new NetworkManagerServer(owner) { Address = "127.0.0.1", Port = FreePort(), AppName = "app", MaxClients = maxClients };
+            NetworkManagerServer server = new NetworkManagerServer(owner) { Address = "127.0.0.1", Port = TestUtil.FreePort(), AppName = "app", MaxClients = maxClients };
             server.ConfirmClientHandshake += (s, e) =>
             {
                 if (e.Username == "bad") e.Reject(RejectReason.UserBanned);
@@ -165,7 +156,7 @@ namespace Common.Tests
                 using (NetworkManagerServer server = StartServer(owner, 3))
                 using (NetworkManagerClient byName = NewClient(owner, server, "n"))
                 using (NetworkManagerClient byAddress = NewClient(owner, server, "i"))
-                using (NetworkManagerClient nowhere = new NetworkManagerClient(owner, ClientTypes.FarUser) { IPAddress = "127.0.0.1", Port = FreePort() })
+                using (NetworkManagerClient nowhere = new NetworkManagerClient(owner, ClientTypes.FarUser) { IPAddress = "127.0.0.1", Port = TestUtil.FreePort() })
                 {
                     List<string> got = new List<string>();
                     server.ClientDisconnected += (s, e) => got.Add("server lost " + e.ClientName);
@@ -198,7 +189,7 @@ namespace Common.Tests
             PacketHelper.RegisterPacketTypes(typeof(MessagePacket).Assembly);
             TestUtil.OnUiThread(owner =>
             {
-                int port = FreePort();
+                int port = TestUtil.FreePort();
                 using (TCPPacketConnection listener = new TCPPacketConnection(owner) { Address = "127.0.0.1", Port = port })
                 using (TCPPacketConnection server = new TCPPacketConnection(owner))
                 using (TCPPacketConnection client = new TCPPacketConnection(owner) { Address = "127.0.0.1", Port = port })

@@ -21,15 +21,6 @@ namespace Common.Tests
     [Collection("NetworkManagers")]
     public class MultiplayerTests
     {
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         private static TrainCurrent Train(string id, int delay)
         {
             return new TrainCurrent(id, "IC", "X", "NBD", "Y", "Z", delay, true);
@@ -40,7 +31,7 @@ namespace Common.Tests
         {
             TestUtil.OnUiThread(owner =>
             {
-                using (NetworkManagerServer server = new NetworkManagerServer(owner) { Address = "127.0.0.1", Port = FreePort(), AppName = "host", MaxClients = 2 })
+                using (NetworkManagerServer server = new NetworkManagerServer(owner) { Address = "127.0.0.1", Port = TestUtil.FreePort(), AppName = "host", MaxClients = 2 })
                 using (NetworkManagerClient client = new NetworkManagerClient(owner, ClientTypes.FarUser) { IPAddress = "127.0.0.1", Port = server.Port })
                 {
                     server.ConfirmClientHandshake += (s, e) => e.Accept();

@@ -18,19 +18,10 @@ namespace Common.Tests
 {
     public class SocketTests
     {
-        private static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void SocketsFramedBuffersArriveWholeAndCloseIsReported()
         {
-            int port = FreePort();
+            int port = TestUtil.FreePort();
             var errors = new ConcurrentQueue<Exception>();
             var received = new ConcurrentQueue<byte[]>();
             var changes = new ConcurrentQueue<string>();
@@ -83,7 +74,7 @@ namespace Common.Tests
         {
             TestUtil.OnUiThread(owner =>
             {
-                int port = FreePort();
+                int port = TestUtil.FreePort();
                 var got = new List<object>();
                 var listener = new IxrefenBinaryFormattedSocket(owner);
                 var server = new IxrefenBinaryFormattedSocket(owner);
@@ -131,7 +122,7 @@ namespace Common.Tests
                 Assert.True(TestUtil.PumpUntil(() => !tx.Connected && server.State == BState.Closed && listener.State == BState.Closed));
 
                 var nowhere = new DebugConsole();
-                var tx2 = new ImageTransmitter(owner, "127.0.0.1", FreePort(), nowhere);
+                var tx2 = new ImageTransmitter(owner, "127.0.0.1", TestUtil.FreePort(), nowhere);
                 tx2.Connect();
                 Assert.True(TestUtil.PumpUntil(() => nowhere.ToString().Contains("was Connecting and is now Closed")), nowhere.ToString());
                 Assert.False(tx2.Connected);
@@ -144,7 +135,7 @@ namespace Common.Tests
         {
             TestUtil.OnUiThread(owner =>
             {
-                int port = FreePort();
+                int port = TestUtil.FreePort();
                 var got = new List<IxrefenCommandEventArgs>();
                 var listener = new IxrefenCommandFormattedSocket(owner);
                 var server = new IxrefenCommandFormattedSocket(owner);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -11,6 +13,16 @@ namespace Common.Tests
     /// </summary>
     public static class TestUtil
     {
+        /// <summary>A loopback port that nothing listens on when it is returned.</summary>
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)
         {
             Stopwatch watch = Stopwatch.StartNew();

@@ -19,15 +19,6 @@ namespace Common.Tests
     /// <summary>The web-service clients against the stand-in on 127.0.0.1.</summary>
     public class WebServiceTests
     {
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>Registers a server with the stand-in's central server as ServerCentral.Connect does.</summary>
         private static void Register(Services services, string code, string name, int max, int users)
         {
@@ -41,7 +32,7 @@ namespace Common.Tests
         [Fact]
         public void ServerCentralRegistersUpdatesAndRemovesTheServer()
         {
-            using (Services services = new Services(FreePort()))
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     ServerCentral central = new ServerCentral("S1", "Op", "Main Line", "Sim", true, 4, services.BaseUrl, "en");
@@ -74,7 +65,7 @@ namespace Common.Tests
         [Fact]
         public void ServerCentralClientListsTheRegisteredServers()
         {
-            using (Services services = new Services(FreePort()))
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     Register(services, "A", "Alpha", 4, 2);
@@ -93,7 +84,7 @@ namespace Common.Tests
         [Fact]
         public void PortalQueryAndPortalJoinControlReportThePortalEntries()
         {
-            using (Services services = new Services(FreePort()))
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     Register(services, "P1", "Portal", 4, 1);
@@ -118,7 +109,7 @@ namespace Common.Tests
         [Fact]
         public void WhatIsMyIPAndIPHelpFormDetectTheCallersAddress()
         {
-            using (Services services = new Services(FreePort()))
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     WhatIsMyIP lookup = new WhatIsMyIP(services.BaseUrl + "/ip.php");
@@ -146,8 +137,8 @@ namespace Common.Tests
         {
             TcpListener open = new TcpListener(IPAddress.Loopback, 0);
             open.Start();
-            ushort openPort = (ushort)((IPEndPoint)open.LocalEndpoint).Port, closedPort = (ushort)FreePort();
-            using (Services services = new Services(FreePort()))
+            ushort openPort = (ushort)((IPEndPoint)open.LocalEndpoint).Port, closedPort = (ushort)TestUtil.FreePort();
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     string url = services.BaseUrl + "/portcheck.php";
@@ -174,7 +165,7 @@ namespace Common.Tests
         public void AdManagerRaisesTheAdAndRecordsItAsShown()
         {
             string shown = Path.Combine(Path.GetTempPath(), "ads-" + Guid.NewGuid().ToString("N") + ".txt");
-            using (Services services = new Services(FreePort()))
+            using (Services services = new Services(TestUtil.FreePort()))
                 TestUtil.OnUiThread(() =>
                 {
                     AdManager ads = new AdManager(shown, services.BaseUrl + "/ad.php", "Sim", "en");
