@@ -45,60 +45,60 @@ namespace Common.Multiplayer
             foreach (XmlNode node in serverNode.ChildNodes)
             {
                 if (node.Name == "code")
-                    ServerCode = node.InnerXml.Trim();
+                    ServerCode = node.InnerText.Trim();
                 else if (node.Name == "oname")
-                    OperatorName = node.InnerXml.Trim();
+                    OperatorName = node.InnerText.Trim();
                 else if (node.Name == "rating")
                 {
                     int rt = 0;
-                    if (int.TryParse(node.InnerXml.Trim(), out rt))
+                    if (int.TryParse(node.InnerText.Trim(), out rt))
                         Rating = rt;
                 }
                 else if (node.Name == "sname")
-                    ServerName = node.InnerXml.Trim();
+                    ServerName = node.InnerText.Trim();
                 else if (node.Name == "product")
-                    Product = node.InnerXml.Trim();
+                    Product = node.InnerText.Trim();
                 else if (node.Name == "upsince")
                 {
                     DateTime time;
-                    if (DateTime.TryParse(node.InnerXml.Trim(), out time))
+                    if (DateTime.TryParse(node.InnerText.Trim(), out time))
                         UpSince = time;
                 }
                 else if (node.Name == "lastactive")
                 {
                     DateTime time;
-                    if (DateTime.TryParse(node.InnerXml.Trim(), out time))
+                    if (DateTime.TryParse(node.InnerText.Trim(), out time))
                         LastActive = time;
                 }
                 else if (node.Name == "usersmax")
                 {
                     int val;
-                    if (int.TryParse(node.InnerXml.Trim(), out val))
+                    if (int.TryParse(node.InnerText.Trim(), out val))
                         MaxUsers = val;
                 }
                 else if (node.Name == "password")
                 {
                     // Only the exact text "1" sets the flag; the flag is never reset to false
                     // here.
-                    if (node.InnerXml.Trim() == "1")
+                    if (node.InnerText.Trim() == "1")
                         UsePassWord = true;
                 }
                 else if (node.Name == "userscurrent")
                 {
                     int val;
-                    if (int.TryParse(node.InnerXml.Trim(), out val))
+                    if (int.TryParse(node.InnerText.Trim(), out val))
                         CurrentUsers = val;
                 }
                 else if (node.Name == "lastactiveseconds")
                 {
                     int val;
-                    if (int.TryParse(node.InnerXml.Trim(), out val))
+                    if (int.TryParse(node.InnerText.Trim(), out val))
                         SecondsSinceActive = val;
                 }
                 else if (node.Name == "language")
                 {
                     // Lower-cased so that comparisons do not depend on case.
-                    Language = node.InnerXml.Trim().ToLowerInvariant();
+                    Language = node.InnerText.Trim().ToLowerInvariant();
                 }
             }
         }

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Common.IO;
 using Common.Multiplayer;
 using Common.Network;
 using Common.Network.Connection;
@@ -220,6 +222,21 @@ namespace Common.Tests
                     Assert.Equal(client.BytesSent, atServer.Sum(e => (long)e.PacketSize));
                     Assert.Equal(client.BytesSent, server.BytesReceived);
                     Assert.Equal(server.BytesSent, client.BytesReceived);
+
+                    // A frame cut short and an intact packet in one send: only the cut one has the error.
+                    byte[] good = PacketHelper.Serialize(new MessagePacket("c", "after"));
+                    using (StreamHelper frames = new StreamHelper())
+                    {
+                        frames.Write(good.Length - 1);
+                        frames.Write(good.Take(good.Length - 1).ToArray());
+                        frames.Write(good.Length);
+                        frames.Write(good);
+                        typeof(TCPPacketConnection).GetMethod("InternalSend", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(client, new object[] { frames.ToArray() });
+                    }
+                    Assert.True(TestUtil.PumpUntil(() => atServer.Count == 5));
+                    Assert.True(atServer[3].HasError);
+                    Assert.False(atServer[4].HasError);
+                    Assert.Equal("after", ((MessagePacket)atServer[4].Packet).Message);
 
                     // A socket that no Accepting handler takes is closed.
                     using (TCPPacketConnection extra = new TCPPacketConnection(owner) { Address = "127.0.0.1", Port = port })

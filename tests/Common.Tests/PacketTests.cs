@@ -54,7 +54,6 @@ namespace Common.Tests
         {
             @"^BlinkingUpdatePacket\..*\]\.erase", // blinking entries carry params, location and tree only
             @"^ConvoButtonsPacket\.<Empty>",       // worked out from the buttons on arrival
-            @"^SetupDataPacketDE\.<VectorTrainIDs>.*\.blink", // setup data sends the IDs' places only
             @"^SetupDataPacketDE\.<TileGrid>.*\.Tiles",       // MPTileGrid writes no Tiles (and its constructor drops them)
         };
 

@@ -26,19 +26,26 @@ namespace Common.Tests
             var received = new ConcurrentQueue<byte[]>();
             var changes = new ConcurrentQueue<string>();
             var closed = new BlockingQueue<bool>();
+            var atClient = new ConcurrentQueue<byte[]>();
+            Socket accepted = null;
             using (var listener = new IxrefenSocket())
             using (var server = new IxrefenSocket())
             using (var client = new IxrefenNetworkManagerSocket())
             {
                 foreach (IxrefenSocket s in new[] { listener, server, client })
                     s.OnError += (o, e) => errors.Enqueue(e.Exception);
-                listener.OnSessionAvailable += (o, e) => server.Accept(e.Socket);
+                listener.OnSessionAvailable += (o, e) => server.Accept(accepted = e.Socket);
                 server.OnDataReceived += (o, e) =>
                 {
                     byte[] b;
                     while ((b = server.Receive()) != null) received.Enqueue(b);
                 };
                 server.OnSessionClosed += (o, e) => closed.Add(e.IsError);
+                client.OnDataReceived += (o, e) =>
+                {
+                    byte[] b;
+                    while ((b = client.Receive()) != null) atClient.Enqueue(b);
+                };
                 client.OnStateChanged += (o, e) => changes.Enqueue(e.OldState + ">" + e.NewState);
 
                 listener.Listen("127.0.0.1", port);
@@ -62,6 +69,21 @@ namespace Common.Tests
                 Assert.True(TestUtil.WaitUntil(() => changes.Contains("Connected>Closed")));
                 Assert.Contains("Connecting>Connected", changes);
                 Assert.DoesNotContain(errors, e => !(e is ObjectDisposedException));
+
+                // After a send that failed, a socket that connects again sends again.
+                client.Connect("127.0.0.1", port);
+                Assert.True(TestUtil.WaitUntil(() => client.IsConnected && server.IsConnected));
+                int errorCount = errors.Count;
+                accepted.Shutdown(SocketShutdown.Send);
+                server.Send(new byte[] { 7 }, 0, 1);
+                Assert.True(TestUtil.WaitUntil(() => errors.Count > errorCount));
+                server.Close();
+                Assert.True(TestUtil.WaitUntil(() => client.State == IxrefenSocketState.Closed && server.State == IxrefenSocketState.Closed));
+                client.Connect("127.0.0.1", port);
+                Assert.True(TestUtil.WaitUntil(() => client.IsConnected && server.IsConnected));
+                Assert.True(server.Send(new byte[] { 1, 2, 3 }, 0, 3), "Send after connecting again");
+                Assert.True(TestUtil.WaitUntil(() => atClient.Count == 1));
+                Assert.Equal(new byte[] { 1, 2, 3 }, atClient.Single());
 
                 for (int i = 1; i <= 12; i++) client.AddPing(TimeSpan.FromMilliseconds(i * 10));
                 // The last ten (30..120 ms) are kept: (0.001 + 750) / 10 ms.
@@ -90,6 +112,7 @@ namespace Common.Tests
 
                 var log = new DebugConsole();
                 var tx = new ImageTransmitter(owner, "127.0.0.1", port, log);
+                tx.Kill("early"); // fails: not connected yet
                 tx.Connect();
                 Assert.True(TestUtil.PumpUntil(() => tx.Connected && server.IsConnected));
 
@@ -126,6 +149,9 @@ namespace Common.Tests
                 tx2.Connect();
                 Assert.True(TestUtil.PumpUntil(() => nowhere.ToString().Contains("was Connecting and is now Closed")), nowhere.ToString());
                 Assert.False(tx2.Connected);
+                tx2.TargetAddress = "no-such-host.invalid";
+                tx2.Connect();
+                Assert.True(TestUtil.PumpUntil(() => nowhere.ToString().Contains("was DNSResolving and is now Closed")), nowhere.ToString());
                 TestUtil.Pump(200);
             });
         }

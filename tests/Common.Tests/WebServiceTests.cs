@@ -24,7 +24,7 @@ namespace Common.Tests
         {
             using (WebClient client = new WebClient())
             {
-                client.DownloadString(services.BaseUrl + "/update.php?cmd=connect&code=" + code + "&sname=" + name + "&product=Sim&passwd=1&oname=op&max=" + max + "&lang=EN");
+                client.DownloadString(services.BaseUrl + "/update.php?cmd=connect&code=" + code + "&sname=" + Uri.EscapeDataString(name) + "&product=Sim&passwd=1&oname=op&max=" + max + "&lang=EN");
                 client.DownloadString(services.BaseUrl + "/update.php?cmd=updateusers&code=" + code + "&count=" + users);
             }
         }
@@ -69,13 +69,13 @@ namespace Common.Tests
                 TestUtil.OnUiThread(() =>
                 {
                     Register(services, "A", "Alpha", 4, 2);
-                    Register(services, "B", "Beta", 8, 0);
+                    Register(services, "B", "Kings & Queens", 8, 0);
                     ServerCentralClient client = new ServerCentralClient(services.BaseUrl + "/servers.php");
                     List<ServerCentralItem> found = null;
                     client.foundServers += servers => found = servers;
                     client.QueryServers();
                     Assert.True(TestUtil.PumpUntil(() => found != null));
-                    Assert.Equal(new[] { "A Alpha 2/4 True", "B Beta 0/8 True" },
+                    Assert.Equal(new[] { "A Alpha 2/4 True", "B Kings & Queens 0/8 True" },
                         found.Select(s => s.ServerCode + " " + s.ServerName + " " + s.CurrentUsers + "/" + s.MaxUsers + " " + s.UsePassWord).OrderBy(s => s));
                     client.Dispose();
                 });

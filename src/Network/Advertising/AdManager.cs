@@ -49,10 +49,8 @@ namespace Common.Network.Advertising
 
             worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
-            worker.RunWorkerAsync();
-            // The completed handler is attached after RunWorkerAsync has started; it still runs
-            // because the completion is posted back once the first step finishes.
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            worker.RunWorkerAsync();
         }
 
         /// <summary>

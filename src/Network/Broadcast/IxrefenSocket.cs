@@ -236,7 +236,6 @@ namespace Common.Network.Broadcast
 		private void GetHostEntryCallback(IAsyncResult arResult)
 		{
 			IxrefenSocketAsyncState sasAsyncState = (IxrefenSocketAsyncState)arResult.AsyncState;
-			Exception aException = null;
 
 			try
 			{
@@ -264,7 +263,7 @@ namespace Common.Network.Broadcast
 			}
 			catch (Exception exception)
 			{
-				aException = exception;
+				SignalSessionConnected(exception);
 			}
 		}
 

@@ -45,6 +45,7 @@ namespace Common.Network.Connection
                         if (paksize > shReceiveStream.Length - shReceiveStream.Position)
                             break;
                         INetworkPacket paket = null;
+                        Exception error = null;
                         try
                         {
                             byte[] buffer = new byte[paksize];
@@ -53,9 +54,9 @@ namespace Common.Network.Connection
                         }
                         catch (Exception ex)
                         {
-                            state.Error = ex;
+                            error = ex;
                         }
-                        this.RaisePacketReceivedEvent(paket, (int)shReceiveStream.Position, state.Error);
+                        this.RaisePacketReceivedEvent(paket, (int)shReceiveStream.Position, error);
 
                         if (shReceiveStream.Position == shReceiveStream.Length)
                             shReceiveStream.Length = 0;

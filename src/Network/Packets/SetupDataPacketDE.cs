@@ -66,6 +66,7 @@ namespace Common.Network.Packets
                 VectorTrainIDs[i].number = stream.ReadString();
                 VectorTrainIDs[i].X = stream.ReadShort();
                 VectorTrainIDs[i].Y = stream.ReadShort();
+                VectorTrainIDs[i].blink = stream.ReadBool();
             }
 
             numVectors = stream.ReadInt();
@@ -185,6 +186,7 @@ namespace Common.Network.Packets
                 stream.Write(vec.number ?? "");
                 stream.Write(vec.X);
                 stream.Write(vec.Y);
+                stream.Write(vec.blink);
             }
 
             stream.Write(Magnets.Count);

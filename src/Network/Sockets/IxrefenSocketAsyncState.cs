@@ -190,6 +190,7 @@ namespace Common.Network.Sockets
 				this.socket = null;
 				this.incomingStream.SetLength( 0 );
 				this.outgoingStream.SetLength( 0 );
+				this.outgoingByteCount = 0;
 				this.SocketState = IxrefenSocketState.Closed;
 			}
 
