@@ -51,7 +51,7 @@ namespace Common.Multiplayer
                 else if (node.Name == "rating")
                 {
                     int rt = 0;
-                    if (int.TryParse(node.InnerText.Trim(), out rt))
+                    if (int.TryParse(node.InnerXml.Trim(), out rt))
                         Rating = rt;
                 }
                 else if (node.Name == "sname")
@@ -61,38 +61,38 @@ namespace Common.Multiplayer
                 else if (node.Name == "upsince")
                 {
                     DateTime time;
-                    if (DateTime.TryParse(node.InnerText.Trim(), out time))
+                    if (DateTime.TryParse(node.InnerXml.Trim(), out time))
                         UpSince = time;
                 }
                 else if (node.Name == "lastactive")
                 {
                     DateTime time;
-                    if (DateTime.TryParse(node.InnerText.Trim(), out time))
+                    if (DateTime.TryParse(node.InnerXml.Trim(), out time))
                         LastActive = time;
                 }
                 else if (node.Name == "usersmax")
                 {
                     int val;
-                    if (int.TryParse(node.InnerText.Trim(), out val))
+                    if (int.TryParse(node.InnerXml.Trim(), out val))
                         MaxUsers = val;
                 }
                 else if (node.Name == "password")
                 {
                     // Only the exact text "1" sets the flag; the flag is never reset to false
                     // here.
-                    if (node.InnerText.Trim() == "1")
+                    if (node.InnerXml.Trim() == "1")
                         UsePassWord = true;
                 }
                 else if (node.Name == "userscurrent")
                 {
                     int val;
-                    if (int.TryParse(node.InnerText.Trim(), out val))
+                    if (int.TryParse(node.InnerXml.Trim(), out val))
                         CurrentUsers = val;
                 }
                 else if (node.Name == "lastactiveseconds")
                 {
                     int val;
-                    if (int.TryParse(node.InnerText.Trim(), out val))
+                    if (int.TryParse(node.InnerXml.Trim(), out val))
                         SecondsSinceActive = val;
                 }
                 else if (node.Name == "language")
