@@ -45,9 +45,9 @@ namespace Common.Multiplayer
             foreach (XmlNode node in serverNode.ChildNodes)
             {
                 if (node.Name == "code")
-                    ServerCode = node.InnerXml.Trim();
+                    ServerCode = node.InnerText.Trim();
                 else if (node.Name == "oname")
-                    OperatorName = node.InnerXml.Trim();
+                    OperatorName = node.InnerText.Trim();
                 else if (node.Name == "rating")
                 {
                     int rt = 0;
@@ -55,9 +55,9 @@ namespace Common.Multiplayer
                         Rating = rt;
                 }
                 else if (node.Name == "sname")
-                    ServerName = node.InnerXml.Trim();
+                    ServerName = node.InnerText.Trim();
                 else if (node.Name == "product")
-                    Product = node.InnerXml.Trim();
+                    Product = node.InnerText.Trim();
                 else if (node.Name == "upsince")
                 {
                     DateTime time;
@@ -98,7 +98,7 @@ namespace Common.Multiplayer
                 else if (node.Name == "language")
                 {
                     // Lower-cased so that comparisons do not depend on case.
-                    Language = node.InnerXml.Trim().ToLowerInvariant();
+                    Language = node.InnerText.Trim().ToLowerInvariant();
                 }
             }
         }
