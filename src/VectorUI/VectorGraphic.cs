@@ -586,6 +586,7 @@ namespace Common.VectorUI
         }
     }
 
+    [Serializable]
     public struct VectorMatrix
     {
         public float a;

@@ -63,17 +63,19 @@ namespace Common.Tests
             Rectangle rotated = DrawText((g, f) => g.DrawStringRotated("WWW", f, Brushes.Black, anchor, 90));
             Assert.True(rotated.Top >= 149 && rotated.Right <= 151 && rotated.Height > rotated.Width);
 
-            RectangleF box = new RectangleF(20, 100, 260, 60);
-            Rectangle fitted = DrawText((g, f) =>
+            foreach (RectangleF box in new[] { new RectangleF(20, 100, 260, 60), new RectangleF(50, 100, 200, 100) })
             {
-                float size;
-                PointF location;
-                g.FitText("Hello", box, f.FontFamily, out size, out location);
-                using (Font fit = new Font(f.FontFamily, size, GraphicsUnit.Pixel))
-                    g.DrawString("Hello", fit, Brushes.Black, location);
-            });
-            Assert.True(RectangleF.Inflate(box, 1, 1).Contains(fitted));
-            Assert.True(fitted.Height > box.Height / 2);
+                Rectangle fitted = DrawText((g, f) =>
+                {
+                    float size;
+                    PointF location;
+                    g.FitText("Hello", box, f.FontFamily, out size, out location);
+                    using (Font fit = new Font(f.FontFamily, size, GraphicsUnit.Pixel))
+                        g.DrawString("Hello", fit, Brushes.Black, location);
+                });
+                Assert.True(RectangleF.Inflate(box, 1, 1).Contains(fitted));
+                Assert.True(fitted.Height > box.Height / 2);
+            }
         }
 
         [Fact]

@@ -97,6 +97,8 @@ namespace Common.Tests
             var view = new RectangleF(0, 0, 100, 100);
             var vg = new Common.VectorUI.VectorGraphic(Doc("<svg width='100px' height='100px'><g id='A'>"
                 + "<rect x='10' y='10' width='30' height='30' fill='#FF0000'/>"
+                + "<rect x='60' y='55' width='30' height='10' fill='#FFFF00' transform='matrix(0 1 -1 0 0 0)'/>"
+                + "<polyline points='5,88 45,88 45,98' stroke='#FFFFFF' stroke-width='2'/><text transform='matrix(1 0 0 1 5 70)' font-size='12'>W</text>"
                 + "<g id='TRACK'><line x1='0' y1='80' x2='100' y2='80' stroke='#00FF00' stroke-width='4'/></g></g></svg>"), 1f);
             vg.Append(new Common.VectorUI.VectorGraphic(Doc("<svg width='100px' height='100px'><g id='B'>"
                 + "<circle cx='70' cy='30' r='15' fill='#0000FF' stroke='#FFFFFF' stroke-width='2'/></g></svg>"), 1f));
@@ -117,6 +119,9 @@ namespace Common.Tests
                 Near(Color.Blue, all.GetPixel(70, 30));
                 Near(Color.White, all.GetPixel(55, 30));
                 Near(Color.Black, all.GetPixel(50, 60));
+                Near(Color.White, all.GetPixel(25, 88));  // polyline in its stroke
+                Near(Color.Yellow, copy.GetPixel(75, 48)); // rect turned on end by its matrix
+                Assert.True(Count(copy, new Rectangle(0, 50, 25, 25), c => c.R > 100) > 5); // text
                 for (int x = 0; x < 100; x += 3)
                     for (int y = 0; y < 100; y += 3)
                         Assert.Equal(all.GetPixel(x, y), copy.GetPixel(x, y));
@@ -197,6 +202,11 @@ namespace Common.Tests
                 Assert.True(Count(bmp, new Rectangle(3, 390, 130, 18), dark) > 20); // 08:20
                 Assert.Equal(0, Count(bmp, new Rectangle(3, 230, 130, 18), dark));  // 08:12: nothing
                 Assert.Equal(0, Count(bmp, new Rectangle(3, 500, 130, 90), dark));  // 09:00 is out of range
+            }
+            // From 08:50 with bounds.Top = 100, 09:00 is row 10: y 300 to 320.
+            using (Bitmap bmp = Canvas(300, 700, g => sheet.DrawToGraphics(g, new RectangleF(0, 100, 300, 600), day.AddHours(8).AddMinutes(50), day.AddHours(9).AddMinutes(20))))
+            {
+                Assert.True(Count(bmp, new Rectangle(3, 290, 130, 18), dark) > 20);
             }
         }
 

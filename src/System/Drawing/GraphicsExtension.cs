@@ -475,9 +475,9 @@ namespace System.Drawing
             }
 
             location = new PointF((box.Width - fitSize.Width) / 2 + box.Left, (box.Height - fitSize.Height) / 2 + box.Top);
-            // The returned size equals the fitted height in pixels, assuming a pixel font unit; it
-            // is never below 1. A zero box height makes boxAspect infinite or NaN.
-            fontSize = Math.Max(fitSize.Height, 1);
+            // The returned size is the pixel em size whose line height is the fitted height; it is
+            // never below 1. A zero box height makes boxAspect infinite or NaN.
+            fontSize = Math.Max(fitSize.Height * 72 / textSize.Height, 1);
         } 
 
         #endregion

@@ -32,9 +32,9 @@ namespace Common.UI.Timetable
             double duration = endTime.TimeOfDay.TotalMinutes - startTime.TimeOfDay.TotalMinutes;
 
             g.Clear(BACKCOLOR);
-            // Passes only the minute component (0–59). 08:55 to 09:10 gives rows 55..70, labelled
-            // 55..59 then 00..10.
-            this.DrawColumn(g, bounds, shownItems, startTime.TimeOfDay.Minutes, (int)duration);
+            // Passes minutes since midnight. 08:55 to 09:10 gives rows 535..550, labelled 55..59
+            // then 00..10.
+            this.DrawColumn(g, bounds, shownItems, (int)startTime.TimeOfDay.TotalMinutes, (int)duration);
         }
 
         
@@ -87,7 +87,7 @@ namespace Common.UI.Timetable
                     {
                         // The + 0.5 centres the entry in its minute row. The train name starts at
                         // the platform column's left edge.
-                        float pos = ((((float)i.Time.TimeOfDay.Minutes) - ((float)startMinute)) + 0.5f) * minuteHeight;
+                        float pos = bounds.Top + (((int)i.Time.TimeOfDay.TotalMinutes - startMinute) + 0.5f) * minuteHeight;
                         g.DrawStringAligned(i.Train, itemFont, b, leftx - platformWidth, pos, GraphicsExtension.Alignment.TopLeft);
                         g.DrawLine(p, new PointF(bounds.Left, pos), new PointF(leftx, pos));
                     }

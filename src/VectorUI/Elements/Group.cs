@@ -408,9 +408,7 @@ namespace Common.VectorUI.Elements
             this.rectangle = (System.Drawing.RectangleF)info.GetValue("Rectangle",
               typeof(System.Drawing.RectangleF));
 
-            // The matrix is not saved, so a restored Rect always gets the identity matrix whatever
-            // it held before.
-            Matrix = VectorMatrix.Identity;
+            Matrix = (VectorMatrix)info.GetValue("Matrix", typeof(VectorMatrix));
             
         }
 
@@ -424,6 +422,7 @@ namespace Common.VectorUI.Elements
             base.GetObjectData(info, ctxt);
 
             info.AddValue("Rectangle", this.Rectangle);
+            info.AddValue("Matrix", this.Matrix);
             
         }
 
@@ -674,6 +673,7 @@ namespace Common.VectorUI.Elements
             base(graphic, ID, fill, stroke, strokeWidth)
         {
             this.Points = points;
+            this.Color = stroke;
             this.bounds = BoundingBox.Bounds(points.ToArray());
         }
 
@@ -695,11 +695,9 @@ namespace Common.VectorUI.Elements
     [Serializable]
     public class Text : Element, ISerializable
     {
-        /// <summary>
-        /// Value is not saved, so a restored Text has a null Value.
-        /// </summary>
         public Text(SerializationInfo info, StreamingContext ctxt) : base(info, ctxt)
         {
+            this.value = (string)info.GetValue("Value", typeof(string));
             this.size = (float)info.GetValue("Size",
                typeof(float));
             this.location = (System.Drawing.PointF)info.GetValue("Location",
@@ -711,6 +709,7 @@ namespace Common.VectorUI.Elements
             base.GetObjectData(info, ctxt);
             info.AddValue("Location", this.Location);
             info.AddValue("Size", this.Size);
+            info.AddValue("Value", this.Value);
         }
         
         private string value;
