@@ -5,14 +5,18 @@ namespace Common.Controls
 
     public class RoundedPanel : ContainerControl
     {
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            // The corners outside the rounded rectangle show the parent's colour.
+            e.Graphics.Clear(Parent == null ? BackColor : Parent.BackColor);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             // Fill in panel area with background color
             using (SolidBrush bg = new SolidBrush(BackColor))
             {
-                // Fills only the clip rectangle, so partial repaints round the corners of the
-                // invalidated area rather than the panel's bounds.
-                e.Graphics.FillRoundRectangle(bg, e.ClipRectangle, 10);
+                e.Graphics.FillRoundRectangle(bg, ClientRectangle, 10);
             }
         }
     }

@@ -37,6 +37,16 @@ namespace Common.Widgets
             }
         }
 
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            // A TextBox paints itself without raising OnPaint, so OnPaint draws the borders after
+            // each WM_PAINT.
+            if (m.Msg == 0x000F)
+                using (Graphics g = this.CreateGraphics())
+                    this.OnPaint(new PaintEventArgs(g, this.ClientRectangle));
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);

@@ -207,9 +207,25 @@ namespace Common.Tests
                         Assert.Equal(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, 0).ToArgb());
                         Assert.NotEqual(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, text.Height - 1).ToArgb());
                     }
+                    using (Bitmap bmp = new Bitmap(text.ClientSize.Width, text.ClientSize.Height))
+                    using (Graphics g = Graphics.FromImage(bmp))
+                    {
+                        g.CopyFromScreen(text.PointToScreen(Point.Empty), Point.Empty, text.ClientSize); // and on screen
+                        Assert.Equal(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, 0).ToArgb());
+                        Assert.NotEqual(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, bmp.Height - 1).ToArgb());
+                    }
                     using (Bitmap bmp = Snap(panel))
                     {
                         Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(50, 25).ToArgb());
+                        Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(0, 0).ToArgb()); // round corners show the form
+                        Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(99, 49).ToArgb());
+                    }
+                    using (Bitmap bmp = new Bitmap(100, 50))
+                    using (Graphics g = Graphics.FromImage(bmp))
+                    {
+                        // A partial repaint fills the panel's rounded rectangle, not the clip's.
+                        typeof(Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panel, new object[] { new PaintEventArgs(g, new Rectangle(40, 0, 60, 50)) });
+                        Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(41, 1).ToArgb());
                     }
 
                     int wheels = 0;
