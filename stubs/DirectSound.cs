@@ -29,6 +29,7 @@ namespace Microsoft.DirectX.DirectSound
     public class WaveFormat
     {
         public short BitsPerSample;
+        public short Channels;
         public int SamplesPerSecond;
     }
 
@@ -66,7 +67,8 @@ namespace Microsoft.DirectX.DirectSound
                     long next = r.BaseStream.Position + size + (size & 1);
                     if (id == "fmt ")
                     {
-                        r.ReadInt32();
+                        r.ReadInt16();
+                        Format.Channels = r.ReadInt16();
                         Format.SamplesPerSecond = r.ReadInt32();
                         bytesPerSecond = r.ReadInt32();
                         r.ReadInt16();

@@ -343,9 +343,9 @@ namespace Common.Wrappers
         }
 
         /// <summary>
-        /// Estimates duration in seconds from the file size. For example, a 176400-byte file at
-        /// 44100 Hz and 16 bits gives 1411200 / 705600 / 2 = 1 s. The trailing /2 treats the audio
-        /// as two channels, and header bytes are counted as audio.
+        /// Estimates duration in seconds from the file size. For example, a 176400-byte stereo file
+        /// at 44100 Hz and 16 bits gives 1411200 / 705600 / 2 = 1 s. The trailing division is by
+        /// the file's channel count, and header bytes are counted as audio.
         /// </summary>
         public double LengthOf(string soundName)
         {
@@ -359,7 +359,7 @@ namespace Common.Wrappers
 
                     // Opening the file also throws for an unregistered name. That case falls
                     // through to the catch, which caches 1.
-                    double length = ((fs.Length * 8.0) / (sb.Format.SamplesPerSecond * sb.Format.BitsPerSample)) / 2.0;
+                    double length = ((fs.Length * 8.0) / (sb.Format.SamplesPerSecond * sb.Format.BitsPerSample)) / sb.Format.Channels;
 
                     soundLengths.Add(soundName, length);
                     sb.Dispose();
@@ -593,11 +593,10 @@ namespace Common.Wrappers
         /// <returns></returns>
         private int LocationVolume(double locationVol)
         {
-            // Converts the location volume with the same 40x - 4000 rule, scales it by the master
-            // level and divides by 100. For example, location 50 at master 0 (Volume 100) gives
-            // -2000 * 100 / 100 = -2000. At location 100 the result is always 0.
-            double v = ((40.0 * locationVol) - 4000) * ((Volume + 4000) / 40.0);
-            return (int)((v) / 100.0);
+            // Converts the location volume with the same 40x - 4000 rule and adds the master
+            // Volume, down to MUTEVOLUME. For example, location 50 at master 50 gives
+            // -2000 + -2000 = -4000; while muted it gives MUTEVOLUME.
+            return Math.Max(MUTEVOLUME, (int)((40.0 * locationVol) - 4000) + Volume);
         }
 
         /// <summary>

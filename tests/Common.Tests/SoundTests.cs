@@ -17,16 +17,16 @@ namespace Common.Tests
 
         public void Dispose() { Directory.Delete(dir, true); }
 
-        /// <summary>Writes a silent 16-bit stereo 8000 Hz WAV file of the given length.</summary>
-        string Wav(string name, double seconds)
+        /// <summary>Writes a silent 16-bit 8000 Hz WAV file of the given length, stereo by default.</summary>
+        string Wav(string name, double seconds, short channels = 2)
         {
-            int data = (int)(seconds * 8000) * 4;
+            int data = (int)(seconds * 8000) * 2 * channels;
             string path = Path.Combine(dir, name + ".wav");
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
                 w.Write("RIFF".ToCharArray()); w.Write(36 + data); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(8000); w.Write(32000);
-                w.Write((short)4); w.Write((short)16); w.Write("data".ToCharArray()); w.Write(data);
+                w.Write(16); w.Write((short)1); w.Write(channels); w.Write(8000); w.Write(16000 * channels);
+                w.Write((short)(2 * channels)); w.Write((short)16); w.Write("data".ToCharArray()); w.Write(data);
                 w.Write(new byte[data]);
             }
             return path;
@@ -110,13 +110,18 @@ namespace Common.Tests
                 Assert.Equal(-10000, loop.Volume);
                 sm.Volume = 50;
                 sm.Play("hum");
+                sm.Play2D("hum", new SoundLocation { volume = 50 });
                 Assert.All(Buffers(sm), b => Assert.Equal(-10000, b.Volume));
                 sm.Mute = false;
                 Assert.All(Buffers(sm), b => Assert.Equal(-2000, b.Volume));
+                sm.Play2D("hum", new SoundLocation { volume = 50 });
+                Assert.Equal(-4000, Buffers(sm)[2].Volume); // the location's -2000 below the master's
 
                 sm.PanLooping("hum", 4000);
                 Assert.Equal(4000, loop.Pan);
                 Assert.Equal(2, sm.LengthOf("hum"), 2);
+                sm.AddFile("mono", Wav("mono", 0.6, 1));
+                Assert.Equal(0.6, sm.LengthOf("mono"), 2);
 
                 events.Clear();
                 sm.Play("nope");
@@ -127,7 +132,7 @@ namespace Common.Tests
                 sm.KillNonRepeating("nope");
                 Assert.False(sm.IsPlaying("nope") || sm.IsLooping("nope"));
                 Assert.Empty(events);
-                Assert.Equal(2, Buffers(sm).Count);
+                Assert.Equal(4, Buffers(sm).Count);
             });
         }
 
