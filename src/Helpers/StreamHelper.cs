@@ -807,6 +807,7 @@ namespace Common.Helpers
                     if (this.CanSeek)
                     {
                         position = this.Position;
+                        this.Position = 0;
 
                         mStream.SetLength(this.Length);
                     }

@@ -109,6 +109,11 @@ namespace Common.Tests
                     Assert.Throws<IOException>(() => reader.ReadInt());
                 }
             }
+            using (var writer = new Common.Helpers.StreamHelper(new MemoryStream()))
+            {
+                writer.Write(0x01020304);
+                Assert.Equal(new byte[] { 4, 3, 2, 1 }, writer.ToArray());
+            }
         }
 
         [Fact]
