@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using Common.Controls;
@@ -51,14 +52,22 @@ namespace Common.Tests
                     window.Show();
                     ConsoleScreen screen = window.consoleScreen1;
                     Bitmap canvas = (Bitmap)((PictureBox)screen.Controls[0]).Image;
-                    // Rows are 14 px apart. (Mono draws a private font's glyphs as boxes, so only rows are checked.)
-                    Func<int, int> row = r => Orange(canvas, new Rectangle(0, r * 14, canvas.Width, 14));
-                    screen.WriteLine("AB");
-                    screen.Write("W");
-                    Assert.True(row(0) > 5 && row(1) > 5, "ROWS " + row(0) + " " + row(1) + " " + row(2) + " " + Orange(canvas, new Rectangle(0,0,canvas.Width, canvas.Height)));
-                    Assert.Equal(0, row(2));
+                    FieldInfo field = typeof(ConsoleScreen).GetField("ScreenFont", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Font font = (Font)field.GetValue(screen);
+                    Assert.Equal("DejaVu Sans Mono", font.FontFamily.Name);
+                    Assert.Equal(12f, font.Size);
+                    // libgdiplus draws a private font's glyphs as boxes or not at all at random, so a system font stands in.
+                    field.SetValue(screen, new Font(FontFamily.GenericMonospace, 9));
+                    // Characters sit in 8 px columns and 14 px rows.
+                    Func<int, int, int> cell = (c, r) => Orange(canvas, new Rectangle(c * 8, r * 14, 8, 14));
+                    screen.WriteLine("HELLO 42");
+                    Assert.Equal("#####.##", string.Concat(Enumerable.Range(0, 8).Select(c => cell(c, 0) > 0 ? "#" : ".")));
+                    Assert.Equal(0, Orange(canvas, new Rectangle(64, 0, canvas.Width - 64, 14)));
+                    screen.Write("X");
+                    Assert.True(cell(0, 1) > 0);
+                    Assert.Equal(0, Orange(canvas, new Rectangle(0, 28, canvas.Width, 14)));
                     screen.Clear();
-                    Assert.Equal(0, Orange(canvas, new Rectangle(0, 0, 100, 50)));
+                    Assert.Equal(0, Orange(canvas, new Rectangle(0, 0, canvas.Width, canvas.Height)));
 
                     TextBox box = window.Controls.OfType<TextBox>().Single();
                     Func<string, Button> button = text => window.Controls.OfType<Button>().Single(b => b.Text == text);
@@ -67,9 +76,10 @@ namespace Common.Tests
                     box.Text = "N";
                     button("Write").PerformClick();
                     Assert.Equal("", box.Text);
-                    Assert.True(row(0) > 5 && row(1) > 5, "ROWS2 " + row(0) + " " + row(1));
+                    Assert.True(cell(0, 0) > 0 && cell(0, 1) > 0);
+                    Assert.Equal(0, cell(1, 0) + cell(1, 1));
                     button("Clear").PerformClick();
-                    Assert.Equal(0, Orange(canvas, new Rectangle(0, 0, 100, 50)));
+                    Assert.Equal(0, Orange(canvas, new Rectangle(0, 0, canvas.Width, canvas.Height)));
                 }
             });
         }
