@@ -18,6 +18,8 @@ namespace Common.Controls
             {
                 e.Graphics.FillRoundRectangle(bg, ClientRectangle, 10);
             }
+            // Raises Paint, so handlers draw over the panel
+            base.OnPaint(e);
         }
     }
 }

@@ -110,6 +110,7 @@ namespace Common.UI
 			LGBrushPart1.Dispose();
 			LGBrushPart2.Dispose();
 			BGBrush.Dispose();
+			GP.Dispose();
 		}
 
 		private void DrawBorders(Graphics g)

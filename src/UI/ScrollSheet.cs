@@ -114,9 +114,9 @@ namespace Common.UI
             {
                 y = 0;
             }
-            if (y < -(A.Height - this.Height))
+            if (y < -Math.Max(A.Height - this.Height, 0))
             {
-                y = -(A.Height - this.Height);
+                y = -Math.Max(A.Height - this.Height, 0);
             }
             
             SetLocation(new Point(0, y));
@@ -151,9 +151,9 @@ namespace Common.UI
             {
                 y = 0;
             }
-            if (y < -(A.Height - this.Height))
+            if (y < -Math.Max(A.Height - this.Height, 0))
             {
-                y = -(A.Height - this.Height);
+                y = -Math.Max(A.Height - this.Height, 0);
             }
             
             SetLocation(new Point(0, y));

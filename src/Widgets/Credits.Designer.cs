@@ -17,6 +17,10 @@ namespace Common.Widgets
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                timer.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -119,6 +119,11 @@ namespace Common.Wrappers
         /// This is the list of user disposable sound buffers.
         /// </summary>
         List<UserDispose> userDispose;
+        /// <summary>
+        /// Guards toDispose, currentPlaying and disposed, which the timer's sweep changes on a
+        /// thread-pool thread while the play and kill methods use them on the caller's.
+        /// </summary>
+        readonly object listLock = new object();
 
         // This is the buffer description for all sounded played in this instance.
         BufferDescription bDesc;
@@ -218,7 +223,7 @@ namespace Common.Wrappers
             disposed = new List<SecondaryBuffer>();
 
             // System.Timers.Timer fires on a thread-pool thread, so the sweep runs alongside calls
-            // that add to the same lists.
+            // that add to the same lists; listLock keeps them apart.
             expired = new System.Timers.Timer(1200.0);
             expired.Elapsed += new ElapsedEventHandler(expired_Elapsed);
             expired.Start();
@@ -269,16 +274,19 @@ namespace Common.Wrappers
         /// </summary>
         private void SetVolumeCurrentlyPlaying(int vol)
         {
-            try
+            lock (listLock)
             {
-                foreach (SecondaryBuffer sb in toDispose.ToArray())
+                try
                 {
-                    if (!sb.Disposed)
-                        sb.Volume = volume;
+                    foreach (SecondaryBuffer sb in toDispose.ToArray())
+                    {
+                        if (!sb.Disposed)
+                            sb.Volume = volume;
+                    }
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
             }
 
             try
@@ -382,49 +390,52 @@ namespace Common.Wrappers
         /// </summary>
         private void expired_Elapsed(object sender, ElapsedEventArgs e)
         {
-            try
+            lock (listLock)
             {
-                int j;
-                foreach (SecondaryBuffer ud in toDispose)
+                try
                 {
-                    /* incase they come apart in the loop */
-                    try
+                    int j;
+                    foreach (SecondaryBuffer ud in toDispose)
                     {
-                        // Stopped buffers are also dropped from currentPlaying, so IsPlaying and
-                        // KillNonRepeating no longer see them.
-                        if (!ud.Status.Playing)
+                        /* incase they come apart in the loop */
+                        try
                         {
-                            disposed.Add(ud);
-
-                            for (j = 0; j < currentPlaying.Count; j++)
+                            // Stopped buffers are also dropped from currentPlaying, so IsPlaying
+                            // and KillNonRepeating no longer see them.
+                            if (!ud.Status.Playing)
                             {
-                                if (ud == currentPlaying[j].buffer)
+                                disposed.Add(ud);
+
+                                for (j = 0; j < currentPlaying.Count; j++)
                                 {
-                                    currentPlaying.RemoveAt(j);
-                                    break;
+                                    if (ud == currentPlaying[j].buffer)
+                                    {
+                                        currentPlaying.RemoveAt(j);
+                                        break;
+                                    }
                                 }
+                                ud.Dispose();
                             }
-                            ud.Dispose();
+                        }
+                        catch {
                         }
                     }
-                    catch {
+                }
+                catch {
+                }
+
+                // The second pass removes from toDispose outside the enumeration above.
+                try {
+                    foreach (SecondaryBuffer ud2 in disposed)
+                    {
+                        toDispose.Remove(ud2);
                     }
                 }
-            }
-            catch {
-            }
-
-            // The second pass removes from toDispose outside the enumeration above.
-            try {
-                foreach (SecondaryBuffer ud2 in disposed)
-                {
-                    toDispose.Remove(ud2);
+                catch {
                 }
-            }
-            catch {
-            }
 
-            disposed.Clear();
+                disposed.Clear();
+            }
         }
         
         /// <summary>
@@ -457,19 +468,22 @@ namespace Common.Wrappers
             {
                 try
                 {
-                    // Load the sound into a buffer ready to play
-                    SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);
-                    toDispose.Add(sb);
-                    CurrentPlaying cp;
-                    cp = new CurrentPlaying();
-                    cp.buffer = sb;
-                    cp.name = name;
-                    currentPlaying.Add(cp);
+                    lock (listLock)
+                    {
+                        // Load the sound into a buffer ready to play
+                        SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);
+                        toDispose.Add(sb);
+                        CurrentPlaying cp;
+                        cp = new CurrentPlaying();
+                        cp.buffer = sb;
+                        cp.name = name;
+                        currentPlaying.Add(cp);
 
-                    sb.Volume = Volume;       // By default
+                        sb.Volume = Volume;       // By default
 
-                    // Play a once off sound 
-                    sb.Play(0, BufferPlayFlags.Default);
+                        // Play a once off sound 
+                        sb.Play(0, BufferPlayFlags.Default);
+                    }
 
                     SoundUpdateEvent(name, 0, 0, SoundUpdateEventType.Start);
                 }
@@ -502,21 +516,24 @@ namespace Common.Wrappers
             {
                 try
                 {
-                    // Load the sound into a buffer ready to play
-                    SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);
-                    toDispose.Add(sb);
-                    CurrentPlaying cp;
-                    cp = new CurrentPlaying();
-                    cp.buffer = sb;
-                    cp.name = name;
-                    currentPlaying.Add(cp);
+                    lock (listLock)
+                    {
+                        // Load the sound into a buffer ready to play
+                        SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);
+                        toDispose.Add(sb);
+                        CurrentPlaying cp;
+                        cp = new CurrentPlaying();
+                        cp.buffer = sb;
+                        cp.name = name;
+                        currentPlaying.Add(cp);
 
-                    sb.Volume = Volume;       // By default
+                        sb.Volume = Volume;       // By default
 
-                    sb.Pan = pan;
+                        sb.Pan = pan;
 
-                    // Play a once off sound 
-                    sb.Play(0, BufferPlayFlags.Default);
+                        // Play a once off sound 
+                        sb.Play(0, BufferPlayFlags.Default);
+                    }
 
                     SoundUpdateEvent(name, 0, 0, SoundUpdateEventType.Start);
                 }
@@ -558,24 +575,27 @@ namespace Common.Wrappers
             {
                 try
                 {
-                    // Load the sound into a buffer ready to play
-                    SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);                    
-                    toDispose.Add(sb);
-                    CurrentPlaying cp;
-                    cp = new CurrentPlaying();
-                    cp.buffer = sb;
-                    cp.name = name;
-                    currentPlaying.Add(cp);
+                    lock (listLock)
+                    {
+                        // Load the sound into a buffer ready to play
+                        SecondaryBuffer sb = new SecondaryBuffer(file, bDesc, dSound);                    
+                        toDispose.Add(sb);
+                        CurrentPlaying cp;
+                        cp = new CurrentPlaying();
+                        cp.buffer = sb;
+                        cp.name = name;
+                        currentPlaying.Add(cp);
 
-                    int v = LocationVolume(sl.volume);
+                        int v = LocationVolume(sl.volume);
 
-                    sb.Volume = v;       // By default
+                        sb.Volume = v;       // By default
 
-                    // Set the angles
-                    sb.Pan = (int)sl.pan;
+                        // Set the angles
+                        sb.Pan = (int)sl.pan;
 
-                    // Play a once off sound 
-                    sb.Play(0, BufferPlayFlags.Default);
+                        // Play a once off sound 
+                        sb.Play(0, BufferPlayFlags.Default);
+                    }
 
                     SoundUpdateEvent(name, sl.pan, 0, SoundUpdateEventType.Start);
                 }
@@ -714,13 +734,16 @@ namespace Common.Wrappers
         /// </summary>
         public void KillNonRepeating(string name)
         {
-            for (int i = 0; i < currentPlaying.Count; i++)
+            lock (listLock)
             {
-                if (currentPlaying[i].name == name)
+                for (int i = 0; i < currentPlaying.Count; i++)
                 {
-                    currentPlaying[i].buffer.Stop();
+                    if (currentPlaying[i].name == name)
+                    {
+                        currentPlaying[i].buffer.Stop();
 
-                    SoundUpdateEvent(name, 0, 0, SoundUpdateEventType.Kill);
+                        SoundUpdateEvent(name, 0, 0, SoundUpdateEventType.Kill);
+                    }
                 }
             }
         }        
@@ -732,14 +755,17 @@ namespace Common.Wrappers
         {
             bool ret = false;
 
-            foreach (CurrentPlaying ud in currentPlaying.ToArray())
+            lock (listLock)
             {
-                if (name == ud.name)
+                foreach (CurrentPlaying ud in currentPlaying.ToArray())
                 {
-                    if (ud.buffer.Status.Playing)
+                    if (name == ud.name)
                     {
-                        ret = true;
-                        break;
+                        if (ud.buffer.Status.Playing)
+                        {
+                            ret = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -767,23 +793,27 @@ namespace Common.Wrappers
         }
 
         /// <summary>
-        /// The timer is stopped first so its sweep cannot run against the lists while they are
-        /// emptied. Removal sits in finally, so one failing buffer cannot stall the loop.
+        /// The timer is stopped first, and listLock waits for a sweep already running, so the sweep
+        /// cannot run against the lists while they are emptied. Removal sits in finally, so one
+        /// failing buffer cannot stall the loop.
         /// </summary>
         public void Dispose()
         {
             expired.Stop();
 
-            while (toDispose.Count > 0)
+            lock (listLock)
             {
-                try
+                while (toDispose.Count > 0)
                 {
-                    toDispose[0].Dispose();
-                }
-                catch {
-                }
-                finally {
-                    toDispose.RemoveAt(0);
+                    try
+                    {
+                        toDispose[0].Dispose();
+                    }
+                    catch {
+                    }
+                    finally {
+                        toDispose.RemoveAt(0);
+                    }
                 }
             }
 

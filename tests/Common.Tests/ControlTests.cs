@@ -224,9 +224,11 @@ namespace Common.Tests
                         Assert.Equal(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, 0).ToArgb());
                         Assert.NotEqual(SystemColors.ControlDark.ToArgb(), bmp.GetPixel(50, bmp.Height - 1).ToArgb());
                     }
+                    panel.Paint += (s, e) => e.Graphics.FillRectangle(Brushes.Blue, 20, 20, 5, 5);
                     using (Bitmap bmp = Snap(panel))
                     {
                         Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(50, 25).ToArgb());
+                        Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(22, 22).ToArgb()); // a Paint handler draws over it
                         Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(0, 0).ToArgb()); // round corners show the form
                         Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(99, 49).ToArgb());
                     }

@@ -2,7 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Rss;
 using Xunit;
@@ -69,6 +73,49 @@ namespace Common.Tests
                 Assert.Null(list.Channel);
                 list.Dispose();
             });
+        }
+
+        [Fact]
+        public void FeedListRetriesOnItsOwnThreadAndOpensNoItemWithoutALink()
+        {
+            byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>T</title><item><title>Late</title></item></channel></rss>");
+            string url = "http://127.0.0.1:" + TestUtil.FreePort() + "/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task.Run(() =>
+            {
+                // The first request fails, the retry gets the feed.
+                for (int i = 0; i < 2; i++)
+                {
+                    HttpListenerContext c = listener.GetContext();
+                    if (i == 0) c.Response.StatusCode = 503;
+                    else c.Response.OutputStream.Write(body, 0, body.Length);
+                    c.Response.Close();
+                }
+            });
+            try
+            {
+                TestUtil.OnUiThread(owner =>
+                {
+                    var list = NewFeedList(owner);
+                    Thread loadedOn = null;
+                    list.onReceivedFeedData += () => loadedOn = Thread.CurrentThread;
+                    list.URL = url;
+                    Assert.True(TestUtil.PumpUntil(() => loadedOn != null, 30000));
+                    Assert.Same(Thread.CurrentThread, loadedOn);
+
+                    ListBox box = list.Controls.OfType<ListBox>().Single();
+                    Assert.Equal("Late", box.GetItemText(box.Items[0]));
+                    box.SelectedIndex = 0;
+                    list.TriggerSelected();
+                    list.Dispose();
+                });
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
 
         [Fact]

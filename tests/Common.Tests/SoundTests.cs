@@ -137,6 +137,25 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void PlaysAndKillsWhileTheSweepRuns()
+        {
+            WithManager((sm, events) =>
+            {
+                sm.AddFile("tick", Wav("tick", 0.005));
+                // The sweep runs every millisecond here, so its thread meets the calls below often.
+                ((System.Timers.Timer)typeof(SoundManager).GetField("expired", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm)).Interval = 1;
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                while (watch.ElapsedMilliseconds < 2000)
+                {
+                    sm.Play("tick");
+                    sm.Play2D("tick", new SoundLocation { volume = 100 });
+                    sm.KillNonRepeating("tick");
+                }
+                Assert.True(TestUtil.WaitUntil(() => Buffers(sm).Count == 0)); // each one released
+            });
+        }
+
+        [Fact]
         public void EnumeratesTheDeviceAndPlaysOnIt()
         {
             Dictionary<string, Guid> devices = SoundManager.EnumerateDevices();

@@ -35,42 +35,50 @@ namespace System.Drawing
 
         public static void FillRoundRectangle(this Graphics g, Brush brush, RectangleF rect, float radius)
         {
-            g.FillPath(brush, CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius));
+            using (GraphicsPath path = CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius))
+                g.FillPath(brush, path);
         }
 
         public static void FillRoundRectangle(this Graphics g, Brush brush, Rectangle rect, int radius)
         {
-            g.FillPath(brush, CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius));
+            using (GraphicsPath path = CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius))
+                g.FillPath(brush, path);
         }
 
         public static void FillRoundRectangle(this Graphics g, Brush brush, float x, float y, float width, float height, float radius)
         {
-            g.FillPath(brush, CreateRoundRect(x, y, width, height, radius));
+            using (GraphicsPath path = CreateRoundRect(x, y, width, height, radius))
+                g.FillPath(brush, path);
         }
 
         public static void FillRoundRectangle(this Graphics g, Brush brush, int x, int y, int width, int height, int radius)
         {
-            g.FillPath(brush, CreateRoundRect(x, y, width, height, radius));
+            using (GraphicsPath path = CreateRoundRect(x, y, width, height, radius))
+                g.FillPath(brush, path);
         }
 
         public static void DrawRoundRectangle(this Graphics g, Pen pen, RectangleF rect, float radius)
         {
-            g.DrawPath(pen, CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius));
+            using (GraphicsPath path = CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius))
+                g.DrawPath(pen, path);
         }
 
         public static void DrawRoundRectangle(this Graphics g, Pen pen, Rectangle rect, int radius)
         {
-            g.DrawPath(pen, CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius));
+            using (GraphicsPath path = CreateRoundRect(rect.X, rect.Y, rect.Width, rect.Height, radius))
+                g.DrawPath(pen, path);
         }
 
         public static void DrawRoundRectangle(this Graphics g, Pen pen, float x, float y, float width, float height, float radius)
         {
-            g.DrawPath(pen, CreateRoundRect(x, y, width, height, radius));
+            using (GraphicsPath path = CreateRoundRect(x, y, width, height, radius))
+                g.DrawPath(pen, path);
         }
 
         public static void DrawRoundRectangle(this Graphics g, Pen pen, int x, int y, int width, int height, int radius)
         {
-            g.DrawPath(pen, CreateRoundRect(x, y, width, height, radius));
+            using (GraphicsPath path = CreateRoundRect(x, y, width, height, radius))
+                g.DrawPath(pen, path);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Common.UI.Timetable
         {
             // Each minute gets an equal share of the height, at least 1 px: 600 px over 30 minutes
             // gives 20 px rows and a 10 pt label font.
-            float minuteHeight = Math.Max(bounds.Height/ numMinutes, 1);
+            float minuteHeight = Math.Max(bounds.Height/ Math.Max(numMinutes, 1), 1);
             using (Pen p = new Pen(FORECOLOR))
             using (Brush b = new SolidBrush(FORECOLOR))
             using (Font f = new Font(FontFamily.GenericSansSerif, minuteHeight*0.5f))
