@@ -322,6 +322,8 @@ namespace Common.Multiplayer
                 stream.Write(Y);
                 stream.Write(IsTrainDescriptor);
                 stream.Write(IsRightTrainDescriptor);
+                stream.Write(IsBlockDescriptor);
+                stream.Write(IsRightBlockDescriptor);
                 stream.Write(IsBaseOnly);
                 stream.Write(HasBleedingNonBase);
                 stream.Write(HasBleedingStatics);
@@ -331,7 +333,17 @@ namespace Common.Multiplayer
                 stream.Write(BlockNumBounds);
                 stream.Write(this.Graphic.Length);
                 stream.Write(this.Graphic);
-                stream.Write(this.ExtensionSwitch);
+                // Absent names go as empty strings.
+                stream.Write(this.ExtensionSwitch ?? "");
+                stream.Write(this.trackAName ?? "");
+                stream.Write(this.trackBName ?? "");
+                stream.Write(this.switchAName ?? "");
+                stream.Write(this.switchBName ?? "");
+                stream.Write(this.signalAName ?? "");
+                stream.Write(this.signalBName ?? "");
+                stream.Write(this.distantAName ?? "");
+                stream.Write(this.distantBName ?? "");
+                stream.Write(this.rrCrossingName ?? "");
                 stream.Write((Byte)this.SwParts);
             }
 
@@ -343,6 +355,8 @@ namespace Common.Multiplayer
                 stream.Read(out ret.Y);
                 stream.Read(out ret.IsTrainDescriptor);
                 stream.Read(out ret.IsRightTrainDescriptor);
+                stream.Read(out ret.IsBlockDescriptor);
+                stream.Read(out ret.IsRightBlockDescriptor);
                 stream.Read(out ret.IsBaseOnly);
                 stream.Read(out ret.HasBleedingNonBase);
                 stream.Read(out ret.HasBleedingStatics);
@@ -355,6 +369,15 @@ namespace Common.Multiplayer
                 ret.Graphic = new Byte[length];
                 stream.Read(ret.Graphic, 0, length);
                 ret.ExtensionSwitch = stream.ReadString();
+                stream.Read(out ret.trackAName);
+                stream.Read(out ret.trackBName);
+                stream.Read(out ret.switchAName);
+                stream.Read(out ret.switchBName);
+                stream.Read(out ret.signalAName);
+                stream.Read(out ret.signalBName);
+                stream.Read(out ret.distantAName);
+                stream.Read(out ret.distantBName);
+                stream.Read(out ret.rrCrossingName);
                 ret.SwParts = (TileTypes.SwitchParts)stream.ReadByte();
 
                 return ret;
@@ -446,6 +469,7 @@ namespace Common.Multiplayer
             public MPTileGrid(Byte[] data, List<MPTileButton> Buttons, List<MPTrack> Tracks, List<MPSwitch> Switches, List<MPSignal> Signals,
                 List<MPDistantSignal> DistantSignals, List<MPRRCrossing> RRCrossings)
             {
+                this.Tiles = data;
                 this.Buttons = Buttons;
                 this.Tracks = Tracks;
                 this.Switches = Switches;

@@ -215,10 +215,13 @@ namespace Common.Multiplayer
         delegate void WaitOnFlush(bool sync);
         /// <summary>
         /// Does nothing when the queue is empty or a request is already running, and the command
-        /// then stays queued. With sync true the call blocks until the reply arrives.
+        /// then stays queued. With sync true the call first waits for a running request to end,
+        /// then blocks until the reply arrives.
         /// </summary>
         private void FlushCommand(bool sync)
         {
+            while (sync && webServer.IsBusy)
+                System.Threading.Thread.Sleep(50);
             if (Commands.Count > 0 && !webServer.IsBusy)
             {
                 if (sync)

@@ -197,6 +197,7 @@ namespace Common.Network
                     ToSendItem currSend = Pipe.Dequeue();
                     object[] data = new object[2] { currSend.Identifier, currSend.Image };
                     socket.SendSerialized(data);
+                    currSend.Image.Dispose();
                 }
             }
             else
@@ -246,6 +247,7 @@ namespace Common.Network
                 ToSendItem currSend = Pipe.Dequeue();
                 object[] data = new object[2] { currSend.Identifier, currSend.Image };
                 socket.SendSerialized(data);
+                currSend.Image.Dispose();
             }
         }
     }

@@ -240,6 +240,12 @@ namespace Common.Network
                 TileUpdate = null;
                 MultiTileUpdate = null;
                 SimObjUpdate = null;
+                GroupButtonUpdateEvent = null;
+                VectorBlockIDUpdate = null;
+                ZNP801Update = null;
+                MagnetUpdate = null;
+                CollarUpdate = null;
+                SimObjBulkUpdate = null;
             }
 
             // The connection and DNS helper are released only after the base class has disposed.

@@ -67,8 +67,9 @@ namespace Common.Network
         /// <returns>When username is in use an alternate username will be returned, otherwise the original will be sent back.</returns>
         private string GetNonDuplicateUserName(string possibleDuplicate)
         {
-            // Returns the requested name unchanged when no authenticated connection uses it. Null
-            // and empty names are compared like any other name.
+            // Returns the requested name unchanged when no authenticated connection, nor one
+            // accepted and still finishing its handshake, uses it. Null and empty names are
+            // compared like any other name.
             string username = possibleDuplicate;
             List<string> usernames = new List<string>();
             // The loop works on a snapshot, so connections that are added or removed during the
@@ -76,7 +77,7 @@ namespace Common.Network
             NetworkManagerConnection[] connections = ClientConnections.ToArray();
             foreach (NetworkManagerConnection con in connections)
             {
-                if (con != null && con.Authenticated)
+                if (con != null && (con.Authenticated || !string.IsNullOrEmpty(con.Username)))
                 {
                     usernames.Add(con.Username);
                 }
@@ -945,9 +946,8 @@ namespace Common.Network
                         if (e.IsAccepted)
                         {
                             sender.ClientType = e.ClientTyp;
-                            // Two accepted clients asking for the same name still get distinct
-                            // user names, because only names of already authenticated connections
-                            // are compared.
+                            // Two accepted clients asking for the same name get distinct user
+                            // names, also while the first has not yet finished its handshake.
                             sender.Username = this.GetNonDuplicateUserName(e.Username);
                             // The client becomes Authenticated only after it echoes HandshakeDone
                             // back, so no broadcast reaches it between acceptance and that reply.

@@ -197,6 +197,24 @@ namespace Common.Tests
             }
         }
 
+        [Fact]
+        public void TileKeepsBlockDescriptorsAndNamesThroughTheStreamAndTheGridKeepsItsTiles()
+        {
+            MPTile tile = new MPTile { X = 3, Y = 4, IsBlockDescriptor = true, IsRightBlockDescriptor = true, Graphic = new byte[] { 1, 2 },
+                trackAName = "Ta", trackBName = "Tb", switchAName = "Wa", switchBName = "Wb", signalAName = "Sa", signalBName = "Sb",
+                distantAName = "Da", distantBName = "Db", rrCrossingName = "X", ExtensionSwitch = "E" };
+            using (Common.IO.StreamHelper stream = new Common.IO.StreamHelper())
+            {
+                tile.Write(stream);
+                stream.Position = 0;
+                MPTile back = MPTile.Read(stream);
+                Assert.Equal(new object[] { true, true, "Ta", "Tb", "Wa", "Wb", "Sa", "Sb", "Da", "Db", "X", "E", 3, 4 },
+                    new object[] { back.IsBlockDescriptor, back.IsRightBlockDescriptor, back.trackAName, back.trackBName, back.switchAName, back.switchBName,
+                        back.signalAName, back.signalBName, back.distantAName, back.distantBName, back.rrCrossingName, back.ExtensionSwitch, back.X, back.Y });
+            }
+            Assert.Equal(new byte[] { 7 }, new MPTileGrid(new byte[] { 7 }, null, null, null, null, null, null).Tiles);
+        }
+
         private class Chat : ChatWindow
         {
             public Chat() : base(SystemIcons.Application) { }

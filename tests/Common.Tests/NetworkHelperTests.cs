@@ -47,6 +47,10 @@ namespace Common.Tests
             Assert.True(ConnectNumber.TryParse(number, ref parsed, ref port));
             Assert.Equal(address, parsed);
             Assert.Equal(50123, port);
+            Assert.False(ConnectNumber.TryParse("12345abcde12345", ref parsed, ref port));
+            // All zeros: 211.211.211.211 and port 54227 turn into 0 when masked.
+            Assert.True(ConnectNumber.TryParse("000000000000000", ref parsed, ref port));
+            Assert.Equal(IPAddress.Parse("211.211.211.211") + ":54227", parsed + ":" + port);
 
             string code = ConnectNumber.CreateShort(address, 4711);
             Assert.Equal(10, code.Length);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -49,12 +50,45 @@ namespace Common.Tests
             Assert.True(errors.Count == 0, string.Join("\n", errors));
         }
 
+        [Fact]
+        public void TileUpdatePacketAllocatesNoMoreThanThePacketHolds()
+        {
+            byte[] bytes;
+            using (StreamHelper stream = new StreamHelper())
+            {
+                stream.Write(3);
+                stream.Write(4);
+                stream.Write(1 << 30); // a data length of 1 GB, followed by two bytes
+                stream.Write(new byte[] { 1, 2 });
+                bytes = stream.ToArray();
+            }
+            long before = GC.GetTotalMemory(false);
+            Assert.Throws<IOException>(() => new TileUpdatePacket(new StreamHelper(bytes)));
+            Assert.True(GC.GetTotalMemory(false) - before < (1 << 28), "the declared length was allocated");
+        }
+
+        [Fact]
+        public void BinarySerializerReadsTheMessageTypesAndRefusesOthers()
+        {
+            using (Common.Network.Formatters.BinarySerializer serializer = new Common.Network.Formatters.BinarySerializer())
+            {
+                Bitmap bitmap = new Bitmap(2, 1);
+                bitmap.SetPixel(1, 0, Color.Red);
+                object[] back = (object[])serializer.Deserialize(serializer.Serialize(new object[] { "cam", bitmap,
+                    new Dictionary<Point, List<PointF>> { { new Point(1, 2), new List<PointF> { new PointF(3, 4) } } } }));
+                Assert.Equal("cam", back[0]);
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)back[1]).GetPixel(1, 0).ToArgb());
+                Assert.Equal(new PointF(3, 4), ((Dictionary<Point, List<PointF>>)back[2])[new Point(1, 2)].Single());
+                Assert.Null(serializer.Deserialize(serializer.Serialize(new ArrayList { 1 })));
+            }
+        }
+
         /// <summary>What the packets leave off the wire by design.</summary>
         private static readonly string[] NotSent =
         {
             @"^BlinkingUpdatePacket\..*\]\.erase", // blinking entries carry params, location and tree only
             @"^ConvoButtonsPacket\.<Empty>",       // worked out from the buttons on arrival
-            @"^SetupDataPacketDE\.<TileGrid>.*\.Tiles",       // MPTileGrid writes no Tiles (and its constructor drops them)
+            @"^SetupDataPacketDE\.<TileGrid>.*\.Tiles",       // MPTileGrid writes no Tiles
         };
 
         private IEnumerable<INetworkPacket> Samples(Type type)

@@ -157,6 +157,51 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void BinaryFormattedSocketRefusesOtherTypesAndANegativeLengthClosesTheSession()
+        {
+            TestUtil.OnUiThread(owner =>
+            {
+                int port = TestUtil.FreePort();
+                var got = new List<object>();
+                var errors = new List<Exception>();
+                var listener = new IxrefenBinaryFormattedSocket(owner);
+                var server = new IxrefenBinaryFormattedSocket(owner);
+                var client = new IxrefenBinaryFormattedSocket(owner);
+                foreach (var s in new[] { listener, server, client })
+                    s.OnError += (o, e) => errors.Add(e.Exception);
+                listener.OnSessionAvailable += (o, e) => { if (e.IsSocket) server.Accept(e.Socket); };
+                server.OnDataReceived += (o, e) =>
+                {
+                    object x;
+                    while ((x = server.ReceiveSerialized()) != null) got.Add(x);
+                };
+                listener.Listen("127.0.0.1", port);
+                client.Connect("127.0.0.1", port);
+                Assert.True(TestUtil.PumpUntil(() => client.IsConnected && server.IsConnected));
+
+                // A type the messages don't carry is not read; the next message still is.
+                Assert.True(client.SendSerialized(new System.Collections.ArrayList { 1 }));
+                Assert.True(TestUtil.PumpUntil(() => errors.Any(e => e is System.Runtime.Serialization.SerializationException)));
+                Assert.True(client.SendSerialized("after"));
+                Assert.True(TestUtil.PumpUntil(() => got.Count > 0));
+                Assert.Equal(new object[] { "after" }, got);
+
+                // A length header with the high bit set closes the session.
+                client.Close();
+                Assert.True(TestUtil.PumpUntil(() => server.State == BState.Closed));
+                using (TcpClient raw = new TcpClient("127.0.0.1", port))
+                {
+                    Assert.True(TestUtil.PumpUntil(() => server.IsConnected));
+                    raw.GetStream().Write(new byte[] { 255, 255, 255, 255, 255, 255, 255, 255, 1 }, 0, 9);
+                    Assert.True(TestUtil.PumpUntil(() => server.State == BState.Closed));
+                }
+                listener.Close();
+                Assert.True(TestUtil.PumpUntil(() => listener.State == BState.Closed));
+                TestUtil.Pump(200);
+            });
+        }
+
+        [Fact]
         public void CommandFormattedSocketDeliversCommands()
         {
             TestUtil.OnUiThread(owner =>

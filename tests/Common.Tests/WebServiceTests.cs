@@ -59,6 +59,16 @@ namespace Common.Tests
                     certified.Connect("CERT", "hash");
                     Assert.True(TestUtil.PumpUntil(() => uncertified));
                     certified.Dispose();
+
+                    // Kill while a tick's request is still running sends the kill after it.
+                    ServerCentral busy = new ServerCentral("S3", "Op", "Spur", "Sim", false, 2, services.BaseUrl, "en");
+                    busy.timer.Interval = 100;
+                    IAsyncResult killed = null;
+                    busy.timer.Tick += (o, e) => { if (killed == null) killed = busy.Kill(); };
+                    busy.Connect();
+                    Assert.True(TestUtil.PumpUntil(() => killed != null && killed.IsCompleted));
+                    Assert.False(services.Servers.ContainsKey("S3"));
+                    busy.Dispose();
                 });
         }
 

@@ -34,6 +34,8 @@ namespace Common.Multiplayer.Forms
             receiveBox.SelectionStart=receiveBox.Rtf.Length;
             receiveBox.SelectionLength=0;
             if (!string.IsNullOrEmpty( sender )) {
+                // A line without a sender before may have left the colour gray.
+                receiveBox.SelectionColor=receiveBox.ForeColor;
                 Font font = receiveBox.SelectionFont;
                 // Not disposed: the box goes on drawing the appended text with this font.
                 { Font newFont = new Font( font.FontFamily,font.Size,FontStyle.Bold );

@@ -154,8 +154,8 @@ namespace Common.Network.Advertising
                 if (!string.IsNullOrEmpty(imageURL))
                 {
                     byte[] imageData = client.DownloadData(imageURL);
-                    using (MemoryStream stream = new MemoryStream(imageData))
-                        CurrentAdImage = new Bitmap(stream);
+                    // Left open: the bitmap reads from its stream for as long as it lives.
+                    CurrentAdImage = new Bitmap(new MemoryStream(imageData));
                 }
             }
             catch

@@ -12,7 +12,9 @@ namespace Common.Network.Broadcast
 
 		public IxrefenBinaryFormattedSocket(Control owner): base(owner)
 		{
+			// Only the types the messages carry are read from the peer.
 			bfSerializer = new BinaryFormatter();
+			bfSerializer.Binder = new Common.Network.Formatters.NetworkTypeBinder();
 		}
 
 		public override byte[] Receive()

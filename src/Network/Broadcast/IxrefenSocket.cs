@@ -393,7 +393,12 @@ namespace Common.Network.Broadcast
 				{
 					sasState.IncomingStream.Seek(0, SeekOrigin.Begin);
 					lBufferLength = ReadLong(sasState.IncomingStream);
-					if (lBufferLength <= sasState.IncomingStream.Length - sasState.IncomingStream.Position)
+					// A negative length frames nothing, so no later data can be read: the session is closed.
+					if (lBufferLength < 0)
+					{
+						Close();
+					}
+					else if (lBufferLength <= sasState.IncomingStream.Length - sasState.IncomingStream.Position)
 					{
 						byBuffer = new byte[lBufferLength];
 						sasState.IncomingStream.Read(byBuffer, 0, byBuffer.Length);

@@ -21,8 +21,9 @@ namespace Common.Network.Formatters
         /// </summary>
         public BinarySerializer()
         {
-            // Create the serializer.
+            // Create the serializer; it reads only the types the messages carry.
             this.bfSerializer = new BinaryFormatter();
+            this.bfSerializer.Binder = new NetworkTypeBinder();
             this.msData = new MemoryStream(1023);
         }
 

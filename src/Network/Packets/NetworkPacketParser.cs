@@ -45,8 +45,8 @@ namespace Common.Network.Packets
                 byte[] tempDecompressed = null;
                 try { tempDecompressed = decompressor.Decompress(compressed); }
                 catch { }
-                if (tempDecompressed != null)
-                    compressed = tempDecompressed;
+                // A payload that does not decompress gives null, not its still-compressed bytes.
+                compressed = tempDecompressed;
             }
 		    return compressed;
 		}

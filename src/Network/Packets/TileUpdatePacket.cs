@@ -1,3 +1,4 @@
+using System.IO;
 using Common.IO;
 
 namespace Common.Network.Packets
@@ -22,6 +23,9 @@ namespace Common.Network.Packets
             int count = stream.ReadInt();
             if (count < 0)
                 count = 0;
+            // A length past the packet's end is not allocated.
+            if (count > stream.Length - stream.Position)
+                throw new IOException("Can't read enough bytes!");
             Data = new byte[count];
             stream.Read(Data);
         }
@@ -33,6 +37,9 @@ namespace Common.Network.Packets
             int count = stream.ReadInt();
             if (count < 0)
                 count = 0;
+            // A length past the packet's end is not allocated.
+            if (count > stream.Length - stream.Position)
+                throw new IOException("Can't read enough bytes!");
             Data = new byte[count];
             stream.Read(Data);
         }

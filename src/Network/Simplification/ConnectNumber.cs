@@ -62,8 +62,12 @@ namespace Common.Network.Simplification
 				UInt32 ipuint = 0;
 				UInt16 portint = 0;
 
-				UInt32.TryParse(ipaddress, out ipuint);
-				UInt16.TryParse(portnumber, out portint);
+				// A part that is all zeros is empty after trimming and stands for 0.
+				if ((ipaddress.Length > 0 && !UInt32.TryParse(ipaddress, out ipuint)) ||
+					(portnumber.Length > 0 && !UInt16.TryParse(portnumber, out portint)))
+				{
+					return false;
+				}
 
 				Byte[] addressbytes = BitConverter.GetBytes(ipuint);
 				Byte[] portbytes = BitConverter.GetBytes(portint);
