@@ -193,10 +193,10 @@ namespace Common.Compression
                 {
                     long calcPos = to.Position;
                     to.Position = basePos;
-                    // The compressed length counts everything after the slot, measured up to the
-                    // end of the stream. For example, if the slot is at 13 and the stream ends at
-                    // 121, then 121-(13+8) = 100 is written.
-                    WriteLong(to, to.Length - (basePos + 8));
+                    // The compressed length counts the encoded bytes after the slot, up to the
+                    // end of this call's output. For example, if the slot is at 13 and the output
+                    // ends at 121, then 121-(13+8) = 100 is written.
+                    WriteLong(to, calcPos - (basePos + 8));
 
                     // The write position is put back at the end of the output so further writes
                     // append after the compressed data.

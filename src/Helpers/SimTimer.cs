@@ -102,9 +102,9 @@ namespace Common.Helpers
             timer = new Timer();
             BaseInterval = tickInterval;
             // Interval is set before SpeedMultiplier because the setter skips work when the value
-            // is unchanged. The setter also divides by the multiplier, so a speed of 0 would give
-            // an infinite interval.
-            timer.Interval = (int)Math.Round(BaseInterval / speedMult);
+            // is unchanged. The setter also divides by the multiplier; the interval is kept from 1
+            // ms up to Int32.MaxValue, so a speed of 0 all but stops the clock.
+            timer.Interval = (int)Math.Max(1, Math.Min(int.MaxValue, Math.Round(BaseInterval / speedMult)));
             SpeedMultiplier = speedMult;
             timer.Tick += new EventHandler(timer_Tick);
         }
@@ -159,7 +159,7 @@ namespace Common.Helpers
                 {
                     double oldValue = speedMultiplier;
                     speedMultiplier = value;
-                    timer.Interval = (int)Math.Round(BaseInterval / SpeedMultiplier);
+                    timer.Interval = (int)Math.Max(1, Math.Min(int.MaxValue, Math.Round(BaseInterval / SpeedMultiplier)));
                     if (onMultiplierChange != null)
                         onMultiplierChange(this, SpeedMultiplier, oldValue);
                 }

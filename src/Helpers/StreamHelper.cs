@@ -223,6 +223,9 @@ namespace Common.Helpers
 
                 mStream = new MemoryStream(data, false);
                 value = new Bitmap(mStream);
+                // The bitmap may read from its stream for as long as it lives, so only a failed
+                // read closes it.
+                mStream = null;
             }
             finally
             {

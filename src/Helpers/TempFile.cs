@@ -9,21 +9,22 @@ namespace Common.Helpers
             if (stream == null) return string.Empty;
 
             // GetTempFileName creates a file and is used only for its directory; it is deleted
-            // here. Cutting the last 10 characters removes the file name, which is assumed to be
-            // 10 characters long.
+            // here and a new file name is put in that directory.
             string filename = Path.GetTempFileName();
             try { File.Delete(filename); } catch { }
-            filename = filename.Substring(0, filename.Length - 10) + System.Guid.NewGuid() + ".temp";
+            filename = Path.Combine(Path.GetDirectoryName(filename), System.Guid.NewGuid() + ".temp");
             FileStream outstream = new FileStream(filename, FileMode.Create, FileAccess.Write);
             byte[] contents = new byte[stream.Length];
-            // A single Read call is assumed to fill the buffer, and reading starts at the stream's
-            // current position.
-            stream.Read(contents, 0, contents.Length);
+            // Reads from the stream's current position until its end, as Read may return fewer
+            // bytes per call.
+            int length = 0, read;
+            while (length < contents.Length && (read = stream.Read(contents, length, contents.Length - length)) > 0)
+                length += read;
             try
             {
-                outstream.Write(contents, 0, contents.Length);
+                outstream.Write(contents, 0, length);
             }
-            catch (IOException) { }
+            catch (IOException) { outstream.Close(); File.Delete(filename); throw; }
             finally { outstream.Close(); }
             return filename;
         }
@@ -32,13 +33,13 @@ namespace Common.Helpers
         {
             string filename = Path.GetTempFileName();
             try { File.Delete(filename); } catch { }
-            filename = filename.Substring(0, filename.Length - 10) + System.Guid.NewGuid() + ".temp";
+            filename = Path.Combine(Path.GetDirectoryName(filename), System.Guid.NewGuid() + ".temp");
             FileStream outstream = new FileStream(filename, FileMode.Create, FileAccess.Write);
             try
             {
                 outstream.Write(data, 0, data.Length);
             }
-            catch (IOException) { }
+            catch (IOException) { outstream.Close(); File.Delete(filename); throw; }
             finally { outstream.Close(); }
             return filename;
         }

@@ -38,9 +38,10 @@ namespace Common.Helpers
                     }
                     break;
 
-                // Revision is checked at this level and Build only at the strictest one. Unset
-                // Build or Revision is -1, so a two-part version fails against a reference that
-                // sets them.
+                // Revision is checked at this level and Build only at the strictest one. A field
+                // counts only while the ones before it are equal: Minor, then (at Build) Build,
+                // then Revision. Unset Build or Revision is -1, so a two-part version with the
+                // reference's Minor fails against a reference that sets them.
                 case CompareType.Revision:
                     if (version.Major != reference.Major)
                     {
@@ -50,7 +51,7 @@ namespace Common.Helpers
                     {
                         ret = false;
                     }
-                    if (version.Revision < reference.Revision)
+                    if (version.Minor == reference.Minor && version.Revision < reference.Revision)
                     {
                         ret = false;
                     }
@@ -65,11 +66,11 @@ namespace Common.Helpers
                     {
                         ret = false;
                     }
-                    if (version.Revision < reference.Revision)
+                    if (version.Minor == reference.Minor && version.Build == reference.Build && version.Revision < reference.Revision)
                     {
                         ret = false;
                     }
-                    if (version.Build < reference.Build)
+                    if (version.Minor == reference.Minor && version.Build < reference.Build)
                     {
                         ret = false;
                     }

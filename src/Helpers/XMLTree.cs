@@ -17,9 +17,8 @@ namespace Common.Helpers
         {
             Name = name;
             this.document = document;
-            // Takes the second top-level node, on the assumption that the first is the XML
-            // declaration.
-            this.root = this.document.ChildNodes[1];
+            // The top-level element, whether or not a declaration comes before it.
+            this.root = this.document.DocumentElement;
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace Common.Helpers
                     }
                     else if (param is Wrappers.Int)
                     {
-                        if (Convert.ToInt32(item.Attributes["type"].Value).Equals((param as Wrappers.Int).Value))
+                        if (item.Attributes?["type"] != null && Convert.ToInt32(item.Attributes["type"].Value).Equals((param as Wrappers.Int).Value))
                         {
                             next = item;
                             break;

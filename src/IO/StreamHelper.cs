@@ -66,7 +66,7 @@ namespace Common.IO
 
         /// <summary>
         /// Close always closes the wrapped stream, whatever Closing says; after this the helper
-        /// counts as disposed and any further call throws on the null stream.
+        /// counts as disposed and any further call but Dispose throws on the null stream.
         /// </summary>
         public void Close()
         {
@@ -88,7 +88,7 @@ namespace Common.IO
         {
             // Closes the stream only when this helper owns it; either way the reference is
             // dropped, so IsDisposed becomes true.
-            if(Closing) { Close(); }            
+            if(Closing && !IsDisposed) { Close(); }            
             if(BaseStream != null) { BaseStream = null; }
         }
         public bool IsDisposed { get { return BaseStream == null; } }
@@ -122,14 +122,13 @@ namespace Common.IO
             Read(out count);
 
             // The whole image is read into memory first so the bitmap gets its own stream and does
-            // not consume bytes of the outer stream past its block.
+            // not consume bytes of the outer stream past its block. That stream stays open, as the
+            // bitmap may read from it for as long as it lives.
             byte[] bitmapBuffer = ReadBuffer(count);
 
-            using(MemoryStream bitmapStream = new MemoryStream(bitmapBuffer))
-            {
-                bitmapStream.Position = 0;
-                value = new Bitmap(bitmapStream);
-            }
+            MemoryStream bitmapStream = new MemoryStream(bitmapBuffer);
+            bitmapStream.Position = 0;
+            value = new Bitmap(bitmapStream);
         }
         public void Read(out Boolean value)
         {

@@ -98,11 +98,14 @@ namespace Common.Threading
 		protected void RaiseEvent(Delegate item, object[] objects, bool wait)
 		{
 			// Control targets are marshalled with BeginInvoke to their interface thread; with wait
-			// set the worker blocks until the handler has run.
+			// set the worker blocks until the handler has run. A control that is closed or has no
+			// handle yet is skipped.
 			if(item.Target is Control)
 			{
 				Control ctl = item.Target as Control;
-				IAsyncResult result = ctl.BeginInvoke(item , objects);
+				IAsyncResult result;
+				try { result = ctl.BeginInvoke(item , objects); }
+				catch(InvalidOperationException) { return; }
 				if(wait)
 					 result.AsyncWaitHandle.WaitOne();
 			}
@@ -180,7 +183,9 @@ namespace Common.Threading
 				{
 					bhAsyncState.Argument = argument;
 					// Waking the sleeping thread makes Sleep throw, which the worker treats as "go
-					// straight to Working" with the argument set here.
+					// straight to Working" with the argument set here. The state is Working from
+					// here on, so a further call before the worker wakes changes nothing.
+					bhAsyncState.ChangeState(BackgroundHelperState.Working);
 					WorkerThread.Interrupt();
 					bSuccess = true;
 				}
@@ -233,7 +238,20 @@ namespace Common.Threading
 							try
 							{
 								Thread.Sleep(millisecondstowait);
-								bhAsyncState.ChangeState(BackgroundHelperState.GetNextWork);
+								bhAsyncState.Lock();
+								try
+								{
+									// A StartAsyncWork after a timed sleep ended by itself has set
+									// Working and interrupted; that pending interrupt ends this
+									// sleep at once, and the job starts with its argument.
+									if(bhAsyncState.State == BackgroundHelperState.Working)
+										Thread.Sleep(Timeout.Infinite);
+									bhAsyncState.ChangeState(BackgroundHelperState.GetNextWork);
+								}
+								finally
+								{
+									bhAsyncState.Unlock();
+								}
 							}
 							catch (Exception)
 							{

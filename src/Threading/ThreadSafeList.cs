@@ -205,7 +205,7 @@ namespace Common.Threading
 					{
 						return EnumeratorList[iIndex];
 					}
-					catch (IndexOutOfRangeException)
+					catch (ArgumentOutOfRangeException)
 					{
 						throw new InvalidOperationException();
 					}
@@ -252,7 +252,7 @@ namespace Common.Threading
 					{
 						return EnumeratorList[iIndex];
 					}
-					catch (IndexOutOfRangeException)
+					catch (ArgumentOutOfRangeException)
 					{
 						throw new InvalidOperationException();
 					}

@@ -88,6 +88,15 @@ namespace Common.Tests
                 Assert.Equal(first, a.ToArray());
                 Assert.Equal(second, b.ToArray());
                 Assert.Equal(to.Length, to.Position);
+
+                // Over older, longer contents the stored length still covers only the new block.
+                to.Position = 0;
+                c.Compress(new MemoryStream(second), to);
+                long end = to.Position;
+                to.Position = 0;
+                d.Decompress(to, b = new MemoryStream());
+                Assert.Equal(second, b.ToArray());
+                Assert.Equal(end, to.Position);
             }
         }
 

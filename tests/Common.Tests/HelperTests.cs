@@ -50,7 +50,11 @@ namespace Common.Tests
                 Assert.Equal(new DateTime(2022, 1, 1), timer.Now);
                 Assert.Equal(3, minutes);
                 Assert.Equal(3, days);
+                timer.SpeedMultiplier = 0;
+                timer.SpeedMultiplier = 1000000;
+                Assert.Equal(1000000, timer.SpeedMultiplier);
                 timer.Dispose();
+                new SimTimer(start, 100, 0).Dispose();
             });
         }
 
@@ -90,6 +94,7 @@ namespace Common.Tests
                     reader.Read(bytes);
                     Assert.Equal(new byte[] { 1, 2, 3 }, bytes);
                     Assert.Equal(Color.Red.ToArgb(), reader.ReadBitmap().GetPixel(1, 1).ToArgb());
+                    reader.Close();
                 }
             }
             using (var writer = new Common.Helpers.StreamHelper())
@@ -133,6 +138,8 @@ namespace Common.Tests
             XMLTree tree = new XMLTree(document, "texts");
             Assert.Equal("Open", tree.GetString("Menu", "File"));
             Assert.Equal("two", tree.GetString("Messages", new Common.Wrappers.Int(2)));
+            document.LoadXml("<Root><Messages><!-- by type --><Msg>none</Msg><Msg type=\"2\">two</Msg></Messages></Root>");
+            Assert.Equal("two", new XMLTree(document, "texts").GetString("Messages", new Common.Wrappers.Int(2)));
         }
 
         [Fact]
@@ -141,10 +148,23 @@ namespace Common.Tests
             TempFileManager manager = new TempFileManager();
             string first = manager.WriteAndAddFile(new MemoryStream(new byte[] { 1, 2, 3 }));
             string second = manager.AddFile(TempFile.WriteFile(new byte[] { 4 }));
+            string third = manager.WriteAndAddFile(new TwoBytesAtATime(new byte[] { 5, 6, 7, 8, 9 }));
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(first));
             Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(second));
+            Assert.Equal(new byte[] { 5, 6, 7, 8, 9 }, File.ReadAllBytes(third));
+            foreach (string file in new[] { first, second, third })
+            {
+                Assert.Equal(Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar), Path.GetDirectoryName(file));
+                Guid.Parse(Path.GetFileNameWithoutExtension(file));
+            }
             manager.DeleteAll();
-            Assert.False(File.Exists(first) || File.Exists(second));
+            Assert.False(File.Exists(first) || File.Exists(second) || File.Exists(third));
+        }
+
+        private class TwoBytesAtATime : MemoryStream
+        {
+            public TwoBytesAtATime(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 2)); }
         }
 
         [Theory]
@@ -153,6 +173,9 @@ namespace Common.Tests
         [InlineData("2.4", VersionHelper.CompareType.Minor, true)]
         [InlineData("2.2.9.9", VersionHelper.CompareType.Minor, false)]
         [InlineData("2.3.0.5", VersionHelper.CompareType.Revision, true)]
+        [InlineData("2.4.0.0", VersionHelper.CompareType.Revision, true)]
+        [InlineData("2.4.0.0", VersionHelper.CompareType.Build, true)]
+        [InlineData("2.3.5.0", VersionHelper.CompareType.Build, true)]
         [InlineData("2.3.4.4", VersionHelper.CompareType.Revision, false)]
         [InlineData("2.3.4.5", VersionHelper.CompareType.Build, true)]
         [InlineData("2.3.3.9", VersionHelper.CompareType.Build, false)]
@@ -168,6 +191,7 @@ namespace Common.Tests
             Assert.False(StringHelper.IsValidIP("0.1.2.3") || StringHelper.IsValidIP("256.1.1.1") || StringHelper.IsValidIP("1.2.3"));
             Assert.True(StringHelper.IsValidEmailAddress("dispatch.team@example.com"));
             Assert.False(StringHelper.IsValidEmailAddress("dispatch@example"));
+            Assert.False(StringHelper.IsValidEmailAddress("Dispatch <dispatch@example.com>") || StringHelper.IsValidEmailAddress("dispatch@example.com; ops"));
             Assert.True(StringHelper.IsGuid(Guid.NewGuid().ToString()) && StringHelper.IsGuid(Guid.NewGuid().ToString("B")));
             Assert.False(StringHelper.IsGuid("not-a-guid"));
             Assert.Equal("the quick" + Environment.NewLine + "brown fox" + Environment.NewLine, StringHelper.Wrap("the quick brown fox", 9));

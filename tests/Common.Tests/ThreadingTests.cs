@@ -28,6 +28,9 @@ namespace Common.Tests
                     }
                     e.Result = ((string)e.Argument).ToUpperInvariant();
                 };
+                DoneControl closed = null;
+                TestUtil.OnUiThread(() => { closed = new DoneControl(); closed.Dispose(); });
+                helper.WorkDone += closed.Done; // a closed control's handler is skipped
                 helper.WorkDone += (s, e) => done.Add(e);
 
                 Assert.True(TestUtil.WaitUntil(() => !helper.IsWorking));
@@ -42,7 +45,18 @@ namespace Common.Tests
                 WorkDoneEventArgs failed = done.Take();
                 Assert.True(failed.HasError);
                 Assert.Equal("broken", failed.Error.Message);
+
+                // A second call before the worker wakes finds it already working.
+                Assert.True(TestUtil.WaitUntil(() => !helper.IsWorking));
+                Assert.True(helper.StartAsyncWork("x"));
+                Assert.False(helper.StartAsyncWork("y"));
+                Assert.Equal("X", done.Take().Result);
             }
+        }
+
+        private class DoneControl : Control
+        {
+            public void Done(object sender, WorkDoneEventArgs e) { }
         }
 
         [Fact]
