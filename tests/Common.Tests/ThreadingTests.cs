@@ -46,11 +46,16 @@ namespace Common.Tests
                 Assert.True(failed.HasError);
                 Assert.Equal("broken", failed.Error.Message);
 
-                // A second call before the worker wakes finds it already working.
-                Assert.True(TestUtil.WaitUntil(() => !helper.IsWorking));
-                Assert.True(helper.StartAsyncWork("x"));
-                Assert.False(helper.StartAsyncWork("y"));
-                Assert.Equal("X", done.Take().Result);
+                // A second call before the worker wakes finds it already working; one after the
+                // first job has finished starts its own job.
+                for (int i = 0; i < 10; i++)
+                {
+                    Assert.True(TestUtil.WaitUntil(() => !helper.IsWorking));
+                    Assert.True(helper.StartAsyncWork("x"));
+                    bool second = helper.StartAsyncWork("y");
+                    Assert.Equal("X", done.Take().Result);
+                    if (second) Assert.Equal("Y", done.Take().Result);
+                }
             }
         }
 
