@@ -64,9 +64,8 @@ namespace Common.VectorUI
 
         internal static string CleanID(string p)
         {
-            string result = string.Empty;
-            // Keeps the text up to the second underscore; these results are overwritten below,
-            // since the final assignment always comes from Clean.
+            string result = p.Replace("_x5F_", "_");
+            // Keeps the text up to the second underscore.
             if (p.StartsWith("TRACK"))
             {
                 result = p.Replace("_x5F_", "_");
@@ -105,30 +104,28 @@ namespace Common.VectorUI
             }
 
             p = p.Replace("_x5F_", "_");
-            // Every call reads the original p, so only the last one counts: the result is
-            // "DESCRIPTORS" when p starts with it, and p with "_x5F_" turned to "_" otherwise.
-            result = Clean(p, "OCCUPIED");
+            // Each prefix that p starts with replaces the result, so a longer prefix listed later wins.
+            result = Clean(p, "OCCUPIED", result);
 
-            result = Clean(p, "OCCUPIED_RIGHT");
-            result = Clean(p, "OCCUPIED_LEFT");
-            result = Clean(p, "ROUTE");
-            result = Clean(p, "ROUTE_LEFT");
-            result = Clean(p, "ROUTE_RIGHT");
-            result = Clean(p, "DEFAULT");
-            result = Clean(p, "SHUNT");
-            result = Clean(p, "CLEAR");
-            result = Clean(p, "STOP");
+            result = Clean(p, "OCCUPIED_RIGHT", result);
+            result = Clean(p, "OCCUPIED_LEFT", result);
+            result = Clean(p, "ROUTE", result);
+            result = Clean(p, "ROUTE_LEFT", result);
+            result = Clean(p, "ROUTE_RIGHT", result);
+            result = Clean(p, "DEFAULT", result);
+            result = Clean(p, "SHUNT", result);
+            result = Clean(p, "CLEAR", result);
+            result = Clean(p, "STOP", result);
 
-            result = Clean(p, "STATIC");
-            result = Clean(p, "ELEMENTS");
-            result = Clean(p, "DESCRIPTORS");
+            result = Clean(p, "STATIC", result);
+            result = Clean(p, "ELEMENTS", result);
+            result = Clean(p, "DESCRIPTORS", result);
 
             return result;
         }
 
-        private static string Clean(string p, string value)
+        private static string Clean(string p, string value, string result)
         {
-            string result = p;
             if (p.StartsWith(value))
             {
                 result = value;

@@ -166,8 +166,8 @@ namespace Common.VectorUI
                     Matrix originalMatrix = g.Transform;
                     if (!r.Matrix.Equals(VectorMatrix.Identity))
                     {
-                        float angle = (float)(System.Math.Acos(r.Matrix.a) * -180 / System.Math.PI);
-                        Matrix transMat = new Matrix();
+                        float angle = (float)(System.Math.Atan2(r.Matrix.b, r.Matrix.a) * 180 / System.Math.PI);
+                        Matrix transMat = g.Transform;
                         transMat.RotateAt(angle, new PointF(rect.Location.X + rect.Width / 2, rect.Location.Y + rect.Height / 2));
                         g.Transform = transMat;
                     }

@@ -117,8 +117,11 @@ namespace Common.VectorUI
 
         private void ParseFromRoot(XmlNode svgRoot, float scaleFactor)
         {
-            //	Get bounds
-            bounds = new Rectangle(new Point(0, 0), new Size(Parse.ToPixelSize(svgRoot.Attributes["width"].Value), Parse.ToPixelSize(svgRoot.Attributes["height"].Value)));
+            //	Get bounds; a root without width and height keeps the bounds it had
+            if (svgRoot.Attributes["width"] != null && svgRoot.Attributes["height"] != null)
+            {
+                bounds = new Rectangle(new Point(0, 0), new Size(Parse.ToPixelSize(svgRoot.Attributes["width"].Value), Parse.ToPixelSize(svgRoot.Attributes["height"].Value)));
+            }
 
             //	Parse groups
             foreach (XmlNode node in svgRoot.ChildNodes)
@@ -150,7 +153,7 @@ namespace Common.VectorUI
             if (value.StartsWith("matrix"))
             {
                 string mvalue = value.Substring(7, value.Length - 8);
-                string[] elements = mvalue.Split(new char[] { ',', ' ' });
+                string[] elements = mvalue.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                 m = new VectorMatrix(
                     float.Parse(elements[0], System.Globalization.CultureInfo.InvariantCulture),
@@ -168,7 +171,7 @@ namespace Common.VectorUI
             XmlNodeList nodes = groupNode.ChildNodes;
             foreach (XmlNode curNode in nodes)
             {
-                if (curNode is XmlSignificantWhitespace)
+                if (!(curNode is XmlElement))
                 {
                     continue;
                 }
@@ -290,7 +293,7 @@ namespace Common.VectorUI
                     }
 
                     Text t = new Text(this, elementID, e.InnerText,
-                        Parse.Matrix(e.Attributes["transform"].Value, scaleFactor, offset), fontSize,
+                        e.HasAttribute("transform") ? Parse.Matrix(e.Attributes["transform"].Value, scaleFactor, offset) : Parse.Rect(e, scaleFactor, offset).Location, fontSize,
                         Color.Black, strokeColor, strokeWidth);
                     group.Elements.Add(t);
                     isProcessed = true;
@@ -478,6 +481,7 @@ namespace Common.VectorUI
 
         public VectorGraphic(SerializationInfo info, StreamingContext ctxt)
         {
+            NameClean = new CustomClean(Parse.CleanID);
             //Get the values from info and assign them to the appropriate properties
             this.Bounds = (Rectangle)info.GetValue("Bounds", typeof(Rectangle));
             this.Groups = (List<Group>)info.GetValue("Groups", typeof(List<Group>));
@@ -533,6 +537,7 @@ namespace Common.VectorUI
                     Groups.RemoveAt(i);
                     Groups.Add(tmp);
                     cnt--;
+                    i--;
                 }
             }
         }
@@ -556,7 +561,6 @@ namespace Common.VectorUI
                     Group tmp = Groups[i];
                     Groups.RemoveAt(i);
                     Groups.Insert(0, tmp);
-                    cnt--;
                 }
             }
 
@@ -568,7 +572,6 @@ namespace Common.VectorUI
                     Group tmp = Groups[i];
                     Groups.RemoveAt(i);
                     Groups.Insert(0, tmp);
-                    cnt--;
                 }
             }
 
@@ -580,7 +583,6 @@ namespace Common.VectorUI
                     Group tmp = Groups[i];
                     Groups.RemoveAt(i);
                     Groups.Insert(0, tmp);
-                    cnt--;
                 }
             }
         }

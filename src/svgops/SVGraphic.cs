@@ -207,18 +207,22 @@ namespace Common.svgops
         /// <param name="svgRoot"></param>
         private void ParseFromRoot(XmlNode svgRoot, float scaleFactor)
         {
-            this.Bounds = new Rectangle(
-                new Point(0, 0),
-                new Size(
-                    Parse.ToPixelSize(svgRoot.Attributes["width"].Value),
-                    Parse.ToPixelSize(svgRoot.Attributes["height"].Value)
-                    )
-                );
+            // A root without width and height keeps the bounds it had.
+            if (svgRoot.Attributes["width"] != null && svgRoot.Attributes["height"] != null)
+            {
+                this.Bounds = new Rectangle(
+                    new Point(0, 0),
+                    new Size(
+                        Parse.ToPixelSize(svgRoot.Attributes["width"].Value),
+                        Parse.ToPixelSize(svgRoot.Attributes["height"].Value)
+                        )
+                    );
+            }
 
             for (int i = 0; i < svgRoot.ChildNodes.Count; i++)
             {
                 XmlNode child = svgRoot.ChildNodes[i];
-                if (!(child is XmlSignificantWhitespace))
+                if (child is XmlElement)
                 {
                     XmlElement rootChildElement = (XmlElement)child;
                     if (rootChildElement.Name == "g")
@@ -259,7 +263,7 @@ namespace Common.svgops
             if (value.StartsWith("matrix"))
             {
                 string matrix = value.Substring(7, value.Length - 8);
-                string[] numbers = matrix.Split(new char[] { ',', ' ' });
+                string[] numbers = matrix.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
                 mat = new SVGMatrix(float.Parse(numbers[0], inv), float.Parse(numbers[1], inv), float.Parse(numbers[2], inv), float.Parse(numbers[3], inv), float.Parse(numbers[4], inv), float.Parse(numbers[5], inv));
             }
@@ -278,7 +282,7 @@ namespace Common.svgops
             for (int i = 0; i < groupList.Count; i++)
             {
                 XmlNode groupChild = groupList[i];
-                if (!(groupChild is XmlSignificantWhitespace))
+                if (groupChild is XmlElement)
                 {
                     XmlElement groupChildElement = (XmlElement)groupChild;
 
@@ -367,8 +371,10 @@ namespace Common.svgops
                     if (groupChildElement.Name == "text")
                     {
                         group.Elements.Add(new Text(this, group, groupChildElement.InnerText
-                            , Parse.Matrix(groupChildElement.Attributes["transform"].Value, scaleFactor)
-                            , Convert.ToSingle(groupChildElement.Attributes["font-size"].Value, System.Globalization.CultureInfo.InvariantCulture) * scaleFactor));
+                            , groupChildElement.HasAttribute("transform") ? Parse.Matrix(groupChildElement.Attributes["transform"].Value, scaleFactor)
+                                : new PointF(Convert.ToSingle(groupChildElement.Attributes["x"]?.Value, System.Globalization.CultureInfo.InvariantCulture) * scaleFactor,
+                                    Convert.ToSingle(groupChildElement.Attributes["y"]?.Value, System.Globalization.CultureInfo.InvariantCulture) * scaleFactor)
+                            , Convert.ToSingle(groupChildElement.Attributes["font-size"]?.Value ?? "12", System.Globalization.CultureInfo.InvariantCulture) * scaleFactor));
                     }
                     if (groupChildElement.Name == "ellipse")
                     {

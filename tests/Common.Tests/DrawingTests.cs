@@ -141,6 +141,77 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void SvgGraphicSkipsCommentsAndReadsCommaMatricesAndPlainText()
+        {
+            // No width or height on the root; comments beside the groups and the elements.
+            var svg = new Common.svgops.SVGraphic(Doc("<svg><!-- layer --><g id='A' transform='matrix(1, 0, 0, 1, 10, 0)'><!-- A -->"
+                + "<line x1='0' y1='5' x2='20' y2='5'/><text x='2' y='58'>W</text></g></svg>"), 2f);
+            var g = svg.Groups[0];
+            Assert.Equal(new PointF(20, 10), ((Common.svgops.Elements.Line)g.Elements[0]).A);
+            var text = (Common.svgops.Elements.Text)g.Elements[1];
+            Assert.Equal(new PointF(4, 116), text.Location);
+            Assert.Equal(24f, text.Size); // 12 without a font-size, as VectorUI reads it
+        }
+
+        [Fact]
+        public void VectorGraphicCleansIdsSkipsCommentsAndReadsCommaMatricesAndPlainText()
+        {
+            var vg = new Common.VectorUI.VectorGraphic(Doc("<svg><g id='TRACK_x5F_12_x5F_3'><!-- a track --><line x1='0' y1='0' x2='9' y2='0'/></g>"
+                + "<g id='OCCUPIED_x5F_RIGHT_x5F_1_'><text x='5' y='70' font-size='12'>W</text>"
+                + "<rect x='1' y='2' width='3' height='4' transform='matrix(0, 1, -1, 0, 0, 0)'/></g><g id='B'/></svg>"), 1f);
+            Assert.Equal("TRACK_12 OCCUPIED_RIGHT B", string.Join(" ", vg.Groups.ConvertAll(g => g.ID)));
+            Assert.Equal(new PointF(5, 70), ((Common.VectorUI.Elements.Text)vg.Groups[1].Elements[0]).Location);
+            Assert.Equal(1f, ((Common.VectorUI.Elements.Rect)vg.Groups[1].Elements[1]).Matrix.b);
+
+            Common.VectorUI.VectorGraphic copy;
+            using (var ms = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(ms, vg);
+                ms.Position = 0;
+                copy = (Common.VectorUI.VectorGraphic)new BinaryFormatter().Deserialize(ms);
+            }
+            copy.Append(Doc("<svg width='10px' height='10px'><g id='ROUTE_x5F_2'/></svg>"), 1f);
+            Assert.Equal("ROUTE", copy.Groups[3].ID);
+
+            Func<string, string> order = ids =>
+            {
+                var v = new Common.VectorUI.VectorGraphic();
+                foreach (string id in ids.Split(' '))
+                    v.Groups.Add(new Common.VectorUI.Elements.Group(id));
+                v.SinkButtons();
+                v.RaiseBaseStatic();
+                return string.Join(" ", v.Groups.ConvertAll(g => g.ID));
+            };
+            Assert.Equal("X BUTTON1 BUTTON2", order("BUTTON1 BUTTON2 X"));
+            Assert.Equal("BASE STATIC2 STATIC1 X", order("X BASE STATIC1 STATIC2"));
+        }
+
+        [Fact]
+        public void VectorGraphicTurnsRectsBothWaysAndBoundsSubgroups()
+        {
+            var vg = new Common.VectorUI.VectorGraphic(Doc("<svg width='100px' height='100px'><g id='A'><g id='S'>"
+                + "<rect x='20' y='15' width='60' height='10' fill='#FF0000' transform='matrix(0.866 0.5 -0.5 0.866 0 0)'/>"
+                + "<rect x='20' y='70' width='60' height='10' fill='#FFFF00' transform='matrix(0.866 -0.5 0.5 0.866 0 0)'/></g>"
+                + "<g id='T'><text x='5' y='90'>W</text></g><g id='E'/></g></svg>"), 1f);
+            Assert.Equal(new RectangleF(20, 15, 60, 65), vg["A"].Bounds);
+
+            // Turned clockwise by 30 degrees about its centre (50, 20), the red bar's right end goes down;
+            // the yellow bar, turned the other way about (50, 75), goes up.
+            using (Bitmap bmp = Canvas(100, 100, g => Common.VectorUI.Render.ToGraphics(vg, g, 1f, new RectangleF(0, 0, 100, 100))))
+            {
+                Near(Color.Red, bmp.GetPixel(72, 32));
+                Near(Color.Black, bmp.GetPixel(72, 8));
+                Near(Color.Yellow, bmp.GetPixel(72, 63));
+                Near(Color.Black, bmp.GetPixel(72, 87));
+            }
+            // A turned rect keeps the transform the caller set, as SevenSeg's translation.
+            using (Bitmap bmp = Canvas(100, 100, g => { g.TranslateTransform(10, 0); Common.VectorUI.Render.ToGraphics(vg, g, 1f, new RectangleF(0, 0, 100, 100)); }))
+            {
+                Near(Color.Red, bmp.GetPixel(82, 32));
+            }
+        }
+
+        [Fact]
         public void SevenSegLightsOnlyTheDigitsSegments()
         {
             string[] names = { "A", "B", "C", "D", "E", "F", "G" };

@@ -38,11 +38,11 @@ namespace Common.VectorUI.Elements
             // replaced by an empty one on first read.
             this.SubGroups = (List<Group>)info.GetValue("Ss",
               typeof(List<Group>));
-            this.DrawColor = (System.Drawing.Color)info.GetValue("Dc",
+            this.drawColor = (System.Drawing.Color)info.GetValue("Dc",
               typeof(System.Drawing.Color));
             this.Elements = (List<Element>)info.GetValue("Elements",
               typeof(List<Element>));
-            this.FillColor = (System.Drawing.Color)info.GetValue("FillColor",
+            this.fillColor = (System.Drawing.Color)info.GetValue("FillColor",
               typeof(System.Drawing.Color));
             this.ID = (string)info.GetValue("ID",
               typeof(string));
@@ -214,13 +214,12 @@ namespace Common.VectorUI.Elements
                 }
                 while (bbs.Count > 0)
                 {
-                    // An Empty subgroup box still seeds or joins the union here, unlike the
-                    // element branch, which skips Empty boxes.
+                    // An Empty subgroup box joins no union, as in the element branch.
                     if (bounds == RectangleF.Empty)
                     {
                         bounds = bbs[0];
                     }
-                    else
+                    else if (bbs[0] != RectangleF.Empty)
                     {
                         bounds = BoundingBox.Bounds(bounds, bbs[0]);
                     }
@@ -236,8 +235,8 @@ namespace Common.VectorUI.Elements
         {
             get
             {
-                // Fills boundsF from every element, Text placeholders included, but the getter
-                // returns bounds; boundsF is only cached as a side effect.
+                // Fills boundsF from every element, Text placeholders included, and fills bounds
+                // too if it is still empty.
                 if (boundsF == RectangleF.Empty)
                 {
                     if (bounds == RectangleF.Empty)
@@ -261,7 +260,7 @@ namespace Common.VectorUI.Elements
                     }
                 }
 
-                return bounds;
+                return boundsF;
             }
         }
 
