@@ -92,6 +92,47 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void SocketsFailuresLeaveNoHangNorStuckState()
+        {
+            // Sockets are disposed only after their checks: Dispose waits for Closed.
+            int port = TestUtil.FreePort();
+            var listener = new IxrefenSocket();
+            var server = new IxrefenSocket();
+            var gate = new System.Threading.ManualResetEventSlim();
+            var closing = new System.Threading.ManualResetEventSlim();
+            var seen = new ConcurrentQueue<IxrefenSocketState>();
+            listener.OnSessionAvailable += (o, e) => server.Accept(e.Socket);
+            server.OnSessionClosed += (o, e) => { closing.Set(); gate.Wait(10000); };
+            server.OnError += (o, e) => seen.Enqueue(server.State);
+            listener.Listen("127.0.0.1", port);
+
+            // A second Listen on the same port throws without an OnError handler and is Closed again.
+            var second = new IxrefenSocket();
+            Assert.ThrowsAny<SocketException>(() => second.Listen("127.0.0.1", port));
+            Assert.Equal(IxrefenSocketState.Closed, second.State);
+            second.Dispose();
+
+            // Dispose while the host name resolves neither throws nor waits for the connect.
+            var resolving = new IxrefenSocket();
+            resolving.Connect("localhost", port);
+            resolving.Dispose();
+
+            // A send failing while the close is still reported: the error handler reads State.
+            var client = new IxrefenSocket();
+            client.OnError += (o, e) => { };
+            client.Connect("127.0.0.1", port);
+            Assert.True(TestUtil.WaitUntil(() => client.IsConnected && server.IsConnected));
+            server.Close();
+            Assert.True(closing.Wait(10000));
+            var send = System.Threading.Tasks.Task.Run(() => server.Send(new byte[] { 1 }, 0, 1));
+            Assert.True(send.Wait(10000), "Send returns");
+            Assert.False(send.Result);
+            Assert.Equal(IxrefenSocketState.Connected, seen.Single());
+            gate.Set();
+            foreach (var s in new[] { client, server, listener }) s.Dispose();
+        }
+
+        [Fact]
         public void ImageTransmitterSendsImageAndKillToBinaryFormattedSocket()
         {
             TestUtil.OnUiThread(owner =>

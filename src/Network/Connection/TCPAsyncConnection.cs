@@ -135,9 +135,9 @@ namespace Common.Network.Connection
                         SocketFlags.None, TCPConnectionCallbacks.ReceiveCallback, s);
 
                     // If the receive completes with zero bytes before this line runs, the
-                    // Disconnected transition can come first. This line would then mark a dead
-                    // connection as Connected.
-                    this.ChangeState(
+                    // Disconnected transition comes first. The move from Accepting then fails, so
+                    // a dead connection is not marked as Connected.
+                    this.TryChangeState(TCPConnectionState.Accepting,
                         TCPConnectionState.Connected);
 
                     return true;
@@ -480,7 +480,8 @@ namespace Common.Network.Connection
                     ss.Handle.BeginReceive(ss.Buffer, 0, ss.BufferSize,
                         SocketFlags.None, TCPConnectionCallbacks.ReceiveCallback, ss);
 
-                    this.ChangeState(TCPConnectionState.Connected);
+                    // A receive that already failed has moved the state to Disconnected; it stays.
+                    this.TryChangeState(TCPConnectionState.Connecting, TCPConnectionState.Connected);
                 }
                 catch (Exception ex)
                 {

@@ -471,7 +471,9 @@ namespace Common.Network.Sockets
 					sasState.Lock();
 					try
 					{
-						if ( sasState.SocketState != IxrefenSocketState.Closed )
+						// While the host name is still resolving there is no socket yet; the
+						// resolve callback then sees Disposing and stops.
+						if ( sasState.SocketState != IxrefenSocketState.Closed && sasState.Socket != null )
 						{
 							sasState.Socket.Close();
 						}
@@ -542,6 +544,10 @@ namespace Common.Network.Sockets
 				state.Lock();
 				try
 				{
+					// A Dispose during the resolve found no socket to close; the failure sets Closed.
+					if ( this.Disposing )
+						throw new ObjectDisposedException( "IxrefenSocket" );
+
 					state.Socket = new Socket( AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp );
 					state.Socket.BeginConnect( endpoint, new AsyncCallback( this.ConnectCallback ), state );
 				}
@@ -647,8 +653,9 @@ namespace Common.Network.Sockets
 				}
 				catch ( Exception ex )
 				{
-					this.SignalError( ex );
+					// Closed comes first, because SignalError rethrows when there is no OnError handler.
 					ChangeState( sasState, IxrefenSocketState.Closed );
+					this.SignalError( ex );
 
 					return;
 				}
@@ -1002,6 +1009,7 @@ namespace Common.Network.Sockets
 			}
 
 			bool returnValue = false;
+			Exception exError = null;
 
 			sasState.Lock();
 			try
@@ -1034,7 +1042,7 @@ namespace Common.Network.Sockets
 						}
 						catch ( Exception ex )
 						{
-							this.SignalError( ex );
+							exError = ex;
 						}
 					}
 				}
@@ -1043,6 +1051,8 @@ namespace Common.Network.Sockets
 			{
 				sasState.Unlock();
 			}
+			// Signalled outside the lock: SignalError waits for OnError handlers, which may read State.
+			this.SignalError( exError );
 			return returnValue;
 		}
 		#endregion

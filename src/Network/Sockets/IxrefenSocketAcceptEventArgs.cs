@@ -128,6 +128,7 @@ namespace Common.Network.Sockets
 				{
 					this.bHandled = true;
 					this.soSocket.Close();
+					this.soSocket = null;
 				}
 			}
 		}
