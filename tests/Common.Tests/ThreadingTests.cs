@@ -47,14 +47,16 @@ namespace Common.Tests
                 Assert.Equal("broken", failed.Error.Message);
 
                 // A second call before the worker wakes finds it already working; one after the
-                // first job has finished starts its own job.
+                // first job has finished starts its own job, whose result may arrive first.
                 for (int i = 0; i < 10; i++)
                 {
                     Assert.True(TestUtil.WaitUntil(() => !helper.IsWorking));
                     Assert.True(helper.StartAsyncWork("x"));
                     bool second = helper.StartAsyncWork("y");
-                    Assert.Equal("X", done.Take().Result);
-                    if (second) Assert.Equal("Y", done.Take().Result);
+                    var results = new List<string> { (string)done.Take().Result };
+                    if (second) results.Add((string)done.Take().Result);
+                    results.Sort(StringComparer.Ordinal);
+                    Assert.Equal(second ? new[] { "X", "Y" } : new[] { "X" }, results);
                 }
             }
         }
