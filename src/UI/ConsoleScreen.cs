@@ -71,8 +71,8 @@ namespace Common.UI
         /// </summary>
         private void Draw()
         {
-            float XS = 14;
-            float YS = 8;
+            float lineHeight = 14;
+            float charWidth = 8;
             using (Graphics g = Graphics.FromImage(canvas.Image))
             using(SolidBrush FORE = new SolidBrush(Color.Orange))
             {
@@ -87,7 +87,7 @@ namespace Common.UI
                         for (int i = 0; i < lines[j].Length; i++)
                         {
                             string character = lines[j].Substring(i, 1);
-                            g.DrawString(character, ScreenFont, FORE, new PointF(i * YS, j * XS));
+                            g.DrawString(character, ScreenFont, FORE, new PointF(i * charWidth, j * lineHeight));
                         }
                     }
                 }

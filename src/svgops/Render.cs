@@ -85,7 +85,7 @@ namespace Common.svgops
 
   private static void RenderElementToGraphics(SVGraphic graphic, Common.svgops.Elements.Element element, Graphics g, float scale)
   {
-   bool shouldClear = false;
+   bool keepTextColor = false;
    using (Pen pen = new Pen(element.Color))
    {
 
@@ -100,7 +100,7 @@ namespace Common.svgops
     // below.
     if (pen.Width > 1)
     {
-     shouldClear = true;
+     keepTextColor = true;
     }
     // Elements that allow text override are drawn only as label boxes, never as their shape.
     if (!element.AllowsTextOverride)
@@ -139,18 +139,18 @@ namespace Common.svgops
        p.Y -= size.Height * 0.8F;
        p.X -= size.Height * 0.15F;
 
-       Color run = text.Color;
-       if (!shouldClear)
+       Color textColor = text.Color;
+       if (!keepTextColor)
        {
-        run = Color.Gray;
+        textColor = Color.Gray;
        }
 
        // An explicit group text colour wins over the gray used for thin pens.
        if (text.TextColorOverride)
        {
-        run = text.Color;
+        textColor = text.Color;
        }
-       using (SolidBrush fill = new SolidBrush(run))
+       using (SolidBrush fill = new SolidBrush(textColor))
        {
         g.DrawString(text.Value, font, fill, p);
        }
@@ -201,10 +201,10 @@ namespace Common.svgops
 
      if (element.HasComputedTextBounds)
      {
-      RectangleF textateBounds = Common.svgops.Math.Scale(graphic, element.ComputedTextBounds, scale);
+      RectangleF labelBounds = Common.svgops.Math.Scale(graphic, element.ComputedTextBounds, scale);
 
       // Hook called before the label background is painted.
-      graphic.BeforeDrawTextOverride(element.Grp, g, textateBounds);
+      graphic.BeforeDrawTextOverride(element.Grp, g, labelBounds);
 
       if (!String.IsNullOrEmpty(element.TextOverride))
       {
@@ -221,28 +221,28 @@ namespace Common.svgops
         // A radius of 0 gives square corners. Otherwise the corner radius grows with scale.
         if (graphic.TextOverrideRadius == 0)
         {
-         g.FillRectangle(b, textateBounds);
+         g.FillRectangle(b, labelBounds);
         }
         else
         {
-         g.FillRoundRectangle(b, textateBounds, scale * graphic.TextOverrideRadius);
+         g.FillRoundRectangle(b, labelBounds, scale * graphic.TextOverrideRadius);
         }
        }
 
        // Pixel height is 70% of the box height times TextOverrideFontSize. For example, a 40-pixel
        // box at factor 1 gives 28 pixels.
-       using (Font f = new Font(graphic.TextOverrideFamily, (textateBounds.Height * 0.7f * graphic.TextOverrideFontSize), FontStyle.Bold, GraphicsUnit.Pixel))
+       using (Font f = new Font(graphic.TextOverrideFamily, (labelBounds.Height * 0.7f * graphic.TextOverrideFontSize), FontStyle.Bold, GraphicsUnit.Pixel))
        {
         SizeF sz = g.MeasureString(element.TextOverride, f);
 
         // Right-aligned and vertically centred. For example, box X 100, width 80 and text width 50
         // give X 130.
-        PointF tl = new PointF(textateBounds.X + (textateBounds.Width - sz.Width),
-         textateBounds.Y + (textateBounds.Height - sz.Height) / 2F);
+        PointF tl = new PointF(labelBounds.X + (labelBounds.Width - sz.Width),
+         labelBounds.Y + (labelBounds.Height - sz.Height) / 2F);
 
         SVGDrawEventArgs te = new SVGDrawEventArgs();
         // The handler may clear DrawDefault to draw the label text itself.
-        graphic.BeforeDrawTextOverrideText(element.Grp, g, textateBounds, new RectangleF(tl, sz), te);
+        graphic.BeforeDrawTextOverrideText(element.Grp, g, labelBounds, new RectangleF(tl, sz), te);
 
         if (te.DrawDefault)
         {
@@ -254,23 +254,23 @@ namespace Common.svgops
       if (element.Hover)
       {
        // Each hover corner mark is 10% of the box width and is used on both axes.
-       float step = textateBounds.Width * 0.1F;
+       float step = labelBounds.Width * 0.1F;
 
-       g.DrawLine(Pens.White, textateBounds.Left, textateBounds.Top, textateBounds.Left + step, textateBounds.Top);
-       g.DrawLine(Pens.White, textateBounds.Left, textateBounds.Top, textateBounds.Left, textateBounds.Top + step);
+       g.DrawLine(Pens.White, labelBounds.Left, labelBounds.Top, labelBounds.Left + step, labelBounds.Top);
+       g.DrawLine(Pens.White, labelBounds.Left, labelBounds.Top, labelBounds.Left, labelBounds.Top + step);
 
-       g.DrawLine(Pens.White, textateBounds.Right, textateBounds.Top, textateBounds.Right - step, textateBounds.Top);
-       g.DrawLine(Pens.White, textateBounds.Right, textateBounds.Top, textateBounds.Right, textateBounds.Top + step);
+       g.DrawLine(Pens.White, labelBounds.Right, labelBounds.Top, labelBounds.Right - step, labelBounds.Top);
+       g.DrawLine(Pens.White, labelBounds.Right, labelBounds.Top, labelBounds.Right, labelBounds.Top + step);
 
-       g.DrawLine(Pens.White, textateBounds.Right, textateBounds.Bottom, textateBounds.Right, textateBounds.Bottom - step);
-       g.DrawLine(Pens.White, textateBounds.Right, textateBounds.Bottom, textateBounds.Right - step, textateBounds.Bottom);
+       g.DrawLine(Pens.White, labelBounds.Right, labelBounds.Bottom, labelBounds.Right, labelBounds.Bottom - step);
+       g.DrawLine(Pens.White, labelBounds.Right, labelBounds.Bottom, labelBounds.Right - step, labelBounds.Bottom);
 
-       g.DrawLine(Pens.White, textateBounds.Left, textateBounds.Bottom, textateBounds.Left, textateBounds.Bottom - step);
-       g.DrawLine(Pens.White, textateBounds.Left, textateBounds.Bottom, textateBounds.Left + step, textateBounds.Bottom);
+       g.DrawLine(Pens.White, labelBounds.Left, labelBounds.Bottom, labelBounds.Left, labelBounds.Bottom - step);
+       g.DrawLine(Pens.White, labelBounds.Left, labelBounds.Bottom, labelBounds.Left + step, labelBounds.Bottom);
       }
 
       // Hook called after background, text and hover marks.
-      graphic.DrawTextOverride(element.Grp, g, textateBounds);
+      graphic.DrawTextOverride(element.Grp, g, labelBounds);
      }
     }
    }
