@@ -39,15 +39,15 @@ namespace Common.UI
         /// </summary>
         private static void RenderDot(Graphics g, PointF p, int i, int j, float scale, Color color)
         {
-            float DOT_SIZE = INTERNAL_SCALE * scale;
-            float CHAR_SIZE = DOT_SIZE * 2;
+            float gridUnit = INTERNAL_SCALE * scale;
+            float dotSize = gridUnit * 2;
 
-            float pad = CHAR_SIZE;
+            float pad = dotSize;
 
-            float x = p.X + (i * 3 * DOT_SIZE) + pad;
-            float y = p.Y + (j * 3 * DOT_SIZE) + pad;
+            float x = p.X + (i * 3 * gridUnit) + pad;
+            float y = p.Y + (j * 3 * gridUnit) + pad;
 
-            RectangleF dotRect = new RectangleF(x, y, CHAR_SIZE, CHAR_SIZE);
+            RectangleF dotRect = new RectangleF(x, y, dotSize, dotSize);
 
             RectangleF dotRectRaised = dotRect;
             dotRectRaised.Inflate(dotRect.Width * 0.2f, dotRect.Height * 0.2f);
