@@ -395,26 +395,26 @@ namespace Common.Wrappers
                 try
                 {
                     int j;
-                    foreach (SecondaryBuffer ud in toDispose)
+                    foreach (SecondaryBuffer sb in toDispose)
                     {
                         /* incase they come apart in the loop */
                         try
                         {
                             // Stopped buffers are also dropped from currentPlaying, so IsPlaying
                             // and KillNonRepeating no longer see them.
-                            if (!ud.Status.Playing)
+                            if (!sb.Status.Playing)
                             {
-                                disposed.Add(ud);
+                                disposed.Add(sb);
 
                                 for (j = 0; j < currentPlaying.Count; j++)
                                 {
-                                    if (ud == currentPlaying[j].buffer)
+                                    if (sb == currentPlaying[j].buffer)
                                     {
                                         currentPlaying.RemoveAt(j);
                                         break;
                                     }
                                 }
-                                ud.Dispose();
+                                sb.Dispose();
                             }
                         }
                         catch {
@@ -426,9 +426,9 @@ namespace Common.Wrappers
 
                 // The second pass removes from toDispose outside the enumeration above.
                 try {
-                    foreach (SecondaryBuffer ud2 in disposed)
+                    foreach (SecondaryBuffer sb in disposed)
                     {
-                        toDispose.Remove(ud2);
+                        toDispose.Remove(sb);
                     }
                 }
                 catch {
@@ -757,11 +757,11 @@ namespace Common.Wrappers
 
             lock (listLock)
             {
-                foreach (CurrentPlaying ud in currentPlaying.ToArray())
+                foreach (CurrentPlaying cp in currentPlaying.ToArray())
                 {
-                    if (name == ud.name)
+                    if (name == cp.name)
                     {
-                        if (ud.buffer.Status.Playing)
+                        if (cp.buffer.Status.Playing)
                         {
                             ret = true;
                             break;
