@@ -335,8 +335,6 @@ namespace Common.svgops
 
                     if (groupChildElement.Name == "polyline")
                     {
-                        bool hasTransform = group.transform != new SVGMatrix(1, 0, 0, 1, 0, 0);
-
                         if (groupChildElement.HasAttribute("fill") && groupChildElement.Attributes["fill"].Value != "none")
                         {
                             Color fillColor = Parse.Color(groupChildElement.Attributes["fill"].Value);
@@ -359,7 +357,6 @@ namespace Common.svgops
                     }
                     if (groupChildElement.Name == "rect")
                     {
-                        bool hasTransform = group.transform != new SVGMatrix(1, 0, 0, 1, 0, 0);
                         Color fillColor = Color.Transparent;
                         if (groupChildElement.HasAttribute("fill"))
                         {
