@@ -63,7 +63,7 @@ namespace Common.UI
             for (int i = 0; i <= 6; i++)
             {
                 // Builds SEGMENT_A for i = 0 through SEGMENT_G for i = 6.
-                string groupName = string.Format("SEGMENT_{0}", (char) (i + (int)Convert.ToChar("A")));
+                string groupName = string.Format("SEGMENT_{0}", (char) (i + Convert.ToChar("A")));
                 segments[i] = Graphic.Groups.Find(grp => grp.ID == groupName);
             }
         }
@@ -103,7 +103,7 @@ namespace Common.UI
             Matrix stashTx = g.Transform;
             g.Transform = new Matrix();
 
-            g.TranslateTransform(location.X + (float)stashTx.OffsetX, location.Y + (float)stashTx.OffsetY);
+            g.TranslateTransform(location.X + stashTx.OffsetX, location.Y + stashTx.OffsetY);
 
             // The very large clip rectangle keeps any part of the digit from being culled.
             VectorUI.Render.ToGraphics(Graphic, g, scale, new RectangleF(-9999, -9999, 99999, 99999));

@@ -36,8 +36,8 @@ namespace Common.VectorUI
         {
             // Exact inverse of the point Scale above: the 130 from that example maps back to
             // (130-100)/2-10 = 5. A zero scale gives infinity.
-            float x = ((float)(p.X - g.CanvasHalfWidth) / scale) - g.ZoomPoint.X;
-            float y = ((float)(p.Y - g.CanvasHalfHeight) / scale) - g.ZoomPoint.Y;
+            float x = ((p.X - g.CanvasHalfWidth) / scale) - g.ZoomPoint.X;
+            float y = ((p.Y - g.CanvasHalfHeight) / scale) - g.ZoomPoint.Y;
             return new PointF(x, y);
         }
 

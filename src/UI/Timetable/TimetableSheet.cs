@@ -75,7 +75,7 @@ namespace Common.UI.Timetable
                     // for example "5".
                     if (minMod60 == 0)
                         val = "00";
-                    g.DrawStringAligned(val.ToString(), f, b, bounds.Left + (bounds.Width * 0.5f), bounds.Top + (((float)(min - startMinute)) + 0.45f) * minuteHeight, GraphicsExtension.Alignment.Centered);
+                    g.DrawStringAligned(val, f, b, bounds.Left + (bounds.Width * 0.5f), bounds.Top + ((min - startMinute) + 0.45f) * minuteHeight, GraphicsExtension.Alignment.Centered);
 
                     float height = bounds.Top + (min - startMinute) * minuteHeight;
                     g.DrawLine(p, new PointF(bounds.Left + (bounds.Width / 2) - (charSize.Width / 2), height), new PointF(bounds.Right - (bounds.Width / 2) + (charSize.Width / 2), height));
