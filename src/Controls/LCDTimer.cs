@@ -200,7 +200,7 @@ namespace Common.Controls
         {
             this.SuspendLayout();
             this.CausesValidation = false;
-            this.ClientSize = new Size(0x124, 0x10a);
+            this.ClientSize = new Size(292, 266);
             this.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;
