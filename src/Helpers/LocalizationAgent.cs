@@ -108,7 +108,7 @@ namespace Common.Helpers
         {
             foreach (XmlNode item in correctLanguage.ChildNodes)
             {
-                if ((item as XmlNode).Name == "Item")
+                if (item.Name == "Item")
                 {
                     uint index = Convert.ToUInt32(item.Attributes["id"].Value);
                     if (dictionary.ContainsKey(index))

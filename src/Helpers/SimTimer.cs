@@ -133,7 +133,7 @@ namespace Common.Helpers
             {
                 if (onNewMinute != null) onNewMinute(this);
             }
-            if (!(((int)(old.Date.DayOfYear)   >= (int)(currentDateTime.Date.DayOfYear)) && !((int)(old.Date.DayOfYear)   >= 365 && (int)(currentDateTime.Date.DayOfYear) == 1)))
+            if (!((old.Date.DayOfYear   >= currentDateTime.Date.DayOfYear) && !(old.Date.DayOfYear   >= 365 && currentDateTime.Date.DayOfYear == 1)))
             {
                 if (onNewDay != null) onNewDay(this); 
             }

@@ -60,7 +60,7 @@ namespace Common.Helpers
                 }
 
                 // Text is drawn in ForeColor for every state, starting at the item's top-left.
-                e.Graphics.DrawString(strDisplayText, e.Font, new SolidBrush(this.ForeColor), new PointF((float)e.Bounds.X, (float)e.Bounds.Y));
+                e.Graphics.DrawString(strDisplayText, e.Font, new SolidBrush(this.ForeColor), new PointF(e.Bounds.X, e.Bounds.Y));
             }
 
             base.OnDrawItem(e);
