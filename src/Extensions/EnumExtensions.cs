@@ -52,8 +52,7 @@ namespace Common.Extensions
         {
             try
             {
-                T returnValue = (T)Enum.ToObject(typeof(T), Convert.ToUInt64(type) | Convert.ToUInt64(value));
-                return returnValue;
+                return (T)Enum.ToObject(typeof(T), Convert.ToUInt64(type) | Convert.ToUInt64(value));
             }
             catch (Exception ex)
             {

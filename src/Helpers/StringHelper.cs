@@ -185,9 +185,7 @@ namespace Common.Helpers
         
         public static string SanitizeUsername(string username)
         {
-            string sub = "";
-            sub = Regex.Replace(username, @"([\W])", "_");
-            return sub;
+            return Regex.Replace(username, @"([\W])", "_");
         }
         
         /// <summary>
