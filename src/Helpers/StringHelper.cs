@@ -174,13 +174,13 @@ namespace Common.Helpers
         /// </summary>
         public static string Shorten(string toShorten, int threshHold)
         {
-            string premium = toShorten;
+            string shortened = toShorten;
             if (toShorten.Length > threshHold)
             {
                 int len = toShorten.Length;
-                premium = toShorten.Substring(0, threshHold/2) + "..." + toShorten.Substring(len - (threshHold/2), threshHold/2);
+                shortened = toShorten.Substring(0, threshHold/2) + "..." + toShorten.Substring(len - (threshHold/2), threshHold/2);
             }
-            return premium;
+            return shortened;
         }
         
         public static string SanitizeUsername(string username)
