@@ -201,9 +201,8 @@ namespace Common.Threading
 		{
 			try
 			{
-				// -1 is Timeout.Infinite: with no work source the worker sleeps until
-				// StartAsyncWork interrupts it.
-				int millisecondstowait = -1;
+				// With no work source the worker sleeps until StartAsyncWork interrupts it.
+				int millisecondstowait = Timeout.Infinite;
 				for(;;)
 				{
 					switch(bhAsyncState.State)
@@ -227,7 +226,7 @@ namespace Common.Threading
 							}
 							else
 							{
-								millisecondstowait = -1;
+								millisecondstowait = Timeout.Infinite;
 								bhAsyncState.ChangeState(BackgroundHelperState.GoingToSleep);
 							}
 							break;
