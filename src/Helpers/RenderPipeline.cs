@@ -21,12 +21,12 @@ namespace Common.Helpers
             // Add and remove lock on the instance, so handlers subscribed from different threads
             // are not lost.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { ar += value; }
+            add { renderComplete += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { ar -= value; }
+            remove { renderComplete -= value; }
         }
                 
-        RenderComplete ar = null;
+        RenderComplete renderComplete = null;
 
         BackgroundWorker renderWorker;
         /// <summary>
@@ -108,9 +108,9 @@ namespace Common.Helpers
         void NotifyComplete(System.Drawing.Bitmap bitmap)
         {
             // Invoke the event to let everyone know the rendering is done
-            if (ar != null)
+            if (renderComplete != null)
             {
-                ar(ID, bitmap);
+                renderComplete(ID, bitmap);
             }
         }
 
