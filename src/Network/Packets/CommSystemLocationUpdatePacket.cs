@@ -12,10 +12,10 @@ namespace Common.Network.Packets {
 		/// writes the same layout.
 		/// </summary>
 		internal CommSystemLocationUpdatePacket(StreamHelper stream) {
-			int A = stream.ReadInt();
-			int B = stream.ReadInt();
-			this.Active = ReadStrings(stream, A);
-			this.Blinking = ReadStrings(stream, B);
+			int activeCount = stream.ReadInt();
+			int blinkingCount = stream.ReadInt();
+			this.Active = ReadStrings(stream, activeCount);
+			this.Blinking = ReadStrings(stream, blinkingCount);
 		}
 		private static string[] ReadStrings(StreamHelper stream, int count) {
 			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
@@ -32,10 +32,10 @@ namespace Common.Network.Packets {
 			this.Blinking = update.Blinking;
 		}
 		void INetworkPacket.Deserialize(StreamHelper stream) {
-			int A = stream.ReadInt();
-			int B = stream.ReadInt();
-			this.Active = ReadStrings(stream, A);
-			this.Blinking = ReadStrings(stream, B);
+			int activeCount = stream.ReadInt();
+			int blinkingCount = stream.ReadInt();
+			this.Active = ReadStrings(stream, activeCount);
+			this.Blinking = ReadStrings(stream, blinkingCount);
 		}
 		void INetworkPacket.Serialize(StreamHelper stream) {
 			// Throws if either array is null.

@@ -12,13 +12,13 @@ namespace Common.Network.Packets
         }
         internal EngineeringWorksPacket(StreamHelper stream)
         {
-            int numVectors = stream.ReadInt();
+            int count = stream.ReadInt();
 
-            if (numVectors < 0)
-                numVectors = 0;
+            if (count < 0)
+                count = 0;
 
-            EngineeringWorks = new Engineering[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            EngineeringWorks = new Engineering[count];
+            for (int i = 0; i < count; i++)
             {
                 EngineeringWorks[i].active = stream.ReadBool();
                 EngineeringWorks[i].date = stream.ReadDateTime();
@@ -39,13 +39,13 @@ namespace Common.Network.Packets
 
         void INetworkPacket.Deserialize(StreamHelper stream)
         {
-            int numVectors = stream.ReadInt();
+            int count = stream.ReadInt();
 
-            if (numVectors < 0)
-                numVectors = 0;
+            if (count < 0)
+                count = 0;
 
-            EngineeringWorks = new Engineering[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            EngineeringWorks = new Engineering[count];
+            for (int i = 0; i < count; i++)
             {
                 EngineeringWorks[i].active = stream.ReadBool();
                 EngineeringWorks[i].date = stream.ReadDateTime();

@@ -13,46 +13,46 @@ namespace Common.Network.Packets
 
         public GroupButtonUpdatePacket(StreamHelper stream)
         {
-            int tmpValue;
-            var tmpCounters = new SerializableDictionary<string, int>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            int entryCount;
+            var counters = new SerializableDictionary<string, int>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 int value = stream.ReadInt();
-                tmpCounters[key] = value;
+                counters[key] = value;
             }
-            var tmpLights = new SerializableDictionary<string, bool>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            var lights = new SerializableDictionary<string, bool>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 bool value = stream.ReadBool();
-                tmpLights[key] = value;
+                lights[key] = value;
             }
-            data = new GroupButtonUpdate(tmpCounters, tmpLights);
+            data = new GroupButtonUpdate(counters, lights);
         }
 
         void INetworkPacket.Deserialize(StreamHelper stream)
         {
-            int tmpValue;
-            var tmpCounters = new SerializableDictionary<string, int>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            int entryCount;
+            var counters = new SerializableDictionary<string, int>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 int value = stream.ReadInt();
-                tmpCounters[key] = value;
+                counters[key] = value;
             }
-            var tmpLights = new SerializableDictionary<string, bool>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            var lights = new SerializableDictionary<string, bool>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 bool value = stream.ReadBool();
-                tmpLights[key] = value;
+                lights[key] = value;
             }
-            data = new GroupButtonUpdate(tmpCounters, tmpLights);
+            data = new GroupButtonUpdate(counters, lights);
         }
 
         void INetworkPacket.Serialize(StreamHelper stream)

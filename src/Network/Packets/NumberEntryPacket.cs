@@ -24,10 +24,10 @@ namespace Common.Network.Packets {
 		}
 
 		private void FromStream(StreamHelper stream) {
-			int l = stream.ReadInt();
+			int count = stream.ReadInt();
 			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 			// A negative count gives an empty array.
-			for (int i = 0; i < l; i++) list.Add(stream.ReadString());
+			for (int i = 0; i < count; i++) list.Add(stream.ReadString());
 			commands = list.ToArray();
 		}
 

@@ -229,9 +229,9 @@ namespace Common.Network.Packets
 
             string trainIDLeft = stream.ReadString(), trainIDRight = stream.ReadString();
             CommElements state = (CommElements)stream.ReadLong();
-            short cL = stream.ReadShort(), cR = stream.ReadShort();
-            bool bS = stream.ReadBool(), iA = stream.ReadBool();
-            TelerailState = new CommSystemUpdate(cL,cR,trainIDLeft,trainIDRight,bS,iA,state);
+            short channelLeft = stream.ReadShort(), channelRight = stream.ReadShort();
+            bool blinkingSeeking = stream.ReadBool(), incomingAlarm = stream.ReadBool();
+            TelerailState = new CommSystemUpdate(channelLeft,channelRight,trainIDLeft,trainIDRight,blinkingSeeking,incomingAlarm,state);
 
             int activeCount = stream.ReadInt();
             int blinkingCount = stream.ReadInt();

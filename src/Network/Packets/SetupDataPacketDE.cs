@@ -56,11 +56,11 @@ namespace Common.Network.Packets
             TileGrid = new MPTileGrid();
             TileGrid.Read(stream);
 
-            int numVectors = stream.ReadInt();
-            if (numVectors < 0)
-                numVectors = 0;
-            VectorTrainIDs = new TrainVectorID[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            int count = stream.ReadInt();
+            if (count < 0)
+                count = 0;
+            VectorTrainIDs = new TrainVectorID[count];
+            for (int i = 0; i < count; i++)
             {
                 VectorTrainIDs[i] = new TrainVectorID();
                 VectorTrainIDs[i].number = stream.ReadString();
@@ -69,21 +69,21 @@ namespace Common.Network.Packets
                 VectorTrainIDs[i].blink = stream.ReadBool();
             }
 
-            numVectors = stream.ReadInt();
+            count = stream.ReadInt();
 
             Magnets = new List<MPMagnet>();
-            for (int i = 0; i < numVectors; i++)
+            for (int i = 0; i < count; i++)
             {
                 var magnet = new MPMagnet();
                 magnet.Read(stream);
                 Magnets.Add(magnet);
             }
 
-            numVectors = stream.ReadInt();
-            if (numVectors < 0)
-                numVectors = 0;
-            EngineeringWorks = new Engineering[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            count = stream.ReadInt();
+            if (count < 0)
+                count = 0;
+            EngineeringWorks = new Engineering[count];
+            for (int i = 0; i < count; i++)
             {
                 EngineeringWorks[i].active = stream.ReadBool();
                 EngineeringWorks[i].date = stream.ReadDateTime();
@@ -94,11 +94,11 @@ namespace Common.Network.Packets
                 EngineeringWorks[i].type = stream.ReadString();
             }
 
-            stream.Read(out numVectors);
-            if (numVectors < 0)
-                numVectors = 0;
-            TrainsCurrent = new TrainCurrent[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            stream.Read(out count);
+            if (count < 0)
+                count = 0;
+            TrainsCurrent = new TrainCurrent[count];
+            for (int i = 0; i < count; i++)
             {
                 TrainsCurrent[i].delay = stream.ReadInt();
                 TrainsCurrent[i].destination = stream.ReadString();
@@ -110,11 +110,11 @@ namespace Common.Network.Packets
                 TrainsCurrent[i].type = stream.ReadString();
             }
 
-            stream.Read(out numVectors);
-            if (numVectors < 0)
-                numVectors = 0;
-            TrainsUpcoming = new TrainUpcoming[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            stream.Read(out count);
+            if (count < 0)
+                count = 0;
+            TrainsUpcoming = new TrainUpcoming[count];
+            for (int i = 0; i < count; i++)
             {
                 TrainsUpcoming[i].ETA = stream.ReadString();
                 TrainsUpcoming[i].from = stream.ReadString();
@@ -144,33 +144,33 @@ namespace Common.Network.Packets
 
             CPZState = new CommSystemLocationUpdate(active, blinking);
 
-            stream.Read(out numVectors);
-            if (numVectors < 0)
-                numVectors = 0;
-            KnownTrainIDs = new string[numVectors];
-            for (int i = 0; i < numVectors; i++)
+            stream.Read(out count);
+            if (count < 0)
+                count = 0;
+            KnownTrainIDs = new string[count];
+            for (int i = 0; i < count; i++)
             {
                 KnownTrainIDs[i] = stream.ReadString();
             }
 
-            int tmpValue;
-            var tmpCounters = new SerializableDictionary<string, int>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            int entryCount;
+            var counters = new SerializableDictionary<string, int>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 int value = stream.ReadInt();
-                tmpCounters[key] = value;
+                counters[key] = value;
             }
-            var tmpLights = new SerializableDictionary<string, bool>();
-            stream.Read(out tmpValue);
-            for (int i = 0; i < tmpValue; i++)
+            var lights = new SerializableDictionary<string, bool>();
+            stream.Read(out entryCount);
+            for (int i = 0; i < entryCount; i++)
             {
                 string key = stream.ReadString();
                 bool value = stream.ReadBool();
-                tmpLights[key] = value;
+                lights[key] = value;
             }
-            GroupButtonState = new GroupButtonUpdate(tmpCounters, tmpLights);
+            GroupButtonState = new GroupButtonUpdate(counters, lights);
 
             SimDateTime = stream.ReadDateTime();
             PauseState = stream.ReadBool();

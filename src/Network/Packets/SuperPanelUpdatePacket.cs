@@ -38,20 +38,20 @@ namespace Common.Network.Packets
             int length = stream.ReadInt();
             if (length > 0)
             {
-                List<PanelUpdate> _updates = new List<PanelUpdate>();
+                List<PanelUpdate> updates = new List<PanelUpdate>();
                 for (int index = 0; index < length; index++)
                 {
-                    PanelUpdate _update = new PanelUpdate();
-                    _update._params = PanelUpdatePacket.ReadParams(stream);
-                    _update.Location = stream.ReadPoint();
-                    _update.treeName = stream.ReadString();
-                    _update.erase = stream.ReadBool();
-                    _update.eraseOnly = stream.ReadBool();
-                    _update.eraseRect = stream.ReadRectangle();
-                    _updates.Add(_update);
+                    PanelUpdate update = new PanelUpdate();
+                    update._params = PanelUpdatePacket.ReadParams(stream);
+                    update.Location = stream.ReadPoint();
+                    update.treeName = stream.ReadString();
+                    update.erase = stream.ReadBool();
+                    update.eraseOnly = stream.ReadBool();
+                    update.eraseRect = stream.ReadRectangle();
+                    updates.Add(update);
                 }
-                PanelUpdates = _updates.ToArray();
-                _updates.Clear();
+                PanelUpdates = updates.ToArray();
+                updates.Clear();
             }
             else PanelUpdates = new PanelUpdate[0];
         }

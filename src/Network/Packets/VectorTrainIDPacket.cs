@@ -71,12 +71,12 @@ namespace Common.Network.Packets
 		{
 			stream.Write(TrainIDs.Length);
 
-			foreach (TrainVectorID trainIDs in TrainIDs)
+			foreach (TrainVectorID trainID in TrainIDs)
 			{
-				stream.Write(trainIDs.number ?? "");
-				stream.Write(trainIDs.X);
-				stream.Write(trainIDs.Y);
-				stream.Write(trainIDs.blink);
+				stream.Write(trainID.number ?? "");
+				stream.Write(trainID.X);
+				stream.Write(trainID.Y);
+				stream.Write(trainID.blink);
 			}
 		}
 
