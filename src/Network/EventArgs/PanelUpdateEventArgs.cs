@@ -6,21 +6,21 @@ namespace Common.Network.EventArgs
 {
     public class PanelUpdateEventArgs : SpecialNetworkEventArgs
     {
-        private readonly PanelUpdate[] mtPanelUpdates;
+        private readonly PanelUpdate[] panelUpdates;
 
         public PanelUpdateEventArgs(NetworkManagerConnection sender, PanelUpdatePacket packet)
             : base(sender)
         {
-            this.mtPanelUpdates = new PanelUpdate[] { packet.PanelUpdate };
+            this.panelUpdates = new PanelUpdate[] { packet.PanelUpdate };
         }
         public PanelUpdateEventArgs(NetworkManagerConnection sender, SuperPanelUpdatePacket packet)
             : base(sender)
         {
-            this.mtPanelUpdates = packet.PanelUpdates;
+            this.panelUpdates = packet.PanelUpdates;
         }
 
-        public bool IsSuperPanelUpdate { get { return this.mtPanelUpdates.Length > 1; } }
-        public PanelUpdate PanelUpdate { get { return this.mtPanelUpdates[0]; } }
-        public PanelUpdate[] PanelUpdates { get { return this.mtPanelUpdates; } }
+        public bool IsSuperPanelUpdate { get { return this.panelUpdates.Length > 1; } }
+        public PanelUpdate PanelUpdate { get { return this.panelUpdates[0]; } }
+        public PanelUpdate[] PanelUpdates { get { return this.panelUpdates; } }
     }
 }

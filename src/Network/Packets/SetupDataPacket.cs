@@ -8,7 +8,7 @@ namespace Common.Network.Packets
 {
     public class SetupDataPacket : INetworkPacket
     {
-        private Blinking[] mtBlinkItems;
+        private Blinking[] blinkingItems;
 
         internal SetupDataPacket()
         {
@@ -19,7 +19,7 @@ namespace Common.Network.Packets
             EngineeringWorks = null;
             HitPointRectangles = null;
             KnownTrainIDs = null;
-            mtBlinkItems = null;
+            blinkingItems = null;
             PanelImage = null;
             PauseState = true;
             SimDateTime = DateTime.MinValue;
@@ -45,7 +45,7 @@ namespace Common.Network.Packets
             TrainsUpcoming = trainsupcoming.ToArray();
             HitPointRectangles = hitpointrectangles.ToArray();
             SimDateTime = currentDateTime;
-            mtBlinkItems = new Blinking[0];
+            blinkingItems = new Blinking[0];
             Descriptors = descriptors.ToArray();
             DispatcherItems = dispatcherItems.ToArray();
             DispatcherAdditionalItems =dispatcherAdditionalItems.ToArray();
@@ -65,7 +65,7 @@ namespace Common.Network.Packets
             EngineeringWorks = engineeringworks.ToArray();
             TrainsCurrent = trainscurrent.ToArray();
             TrainsUpcoming = trainsupcoming.ToArray();
-            mtBlinkItems = blinkingitems.ToArray();
+            blinkingItems = blinkingitems.ToArray();
             HitPointRectangles = hitpointrectangles.ToArray();
             SimDateTime = currentDateTime;
             Descriptors = descriptors.ToArray();
@@ -172,7 +172,7 @@ namespace Common.Network.Packets
                 item.treeName = stream.ReadString();
                 blinkItems.Add(item);
             }
-            mtBlinkItems = blinkItems.ToArray();
+            blinkingItems = blinkItems.ToArray();
             stream.Read(out length);
 
             List<Rectangle> hitPointRectangles = new List<Rectangle>();
@@ -293,8 +293,8 @@ namespace Common.Network.Packets
                 stream.Write(trn.type);
             }
 
-            stream.Write(mtBlinkItems.Length);
-            foreach (Blinking item in mtBlinkItems)
+            stream.Write(blinkingItems.Length);
+            foreach (Blinking item in blinkingItems)
             {
                 PanelUpdatePacket.WriteParams(item.A, stream);
                 PanelUpdatePacket.WriteParams(item.B, stream);
