@@ -7,7 +7,7 @@ namespace Common.Network.Packets
     {
         internal TelerailCommandPacket(StreamHelper stream)
         {
-            Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)(ulong)stream.ReadLong());
+            Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)stream.ReadLong());
         }
         public TelerailCommandPacket(CommSystemCommand data)
         {
@@ -16,11 +16,11 @@ namespace Common.Network.Packets
         public CommSystemCommand Command { get; protected set; }
         void INetworkPacket.Deserialize(StreamHelper stream)
         {
-            this.Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)(ulong)stream.ReadLong());
+            this.Command = new Common.Multiplayer.MPTypes.CommSystemCommand((CommElements)stream.ReadLong());
         }
         void INetworkPacket.Serialize(StreamHelper stream)
         {
-            stream.Write((long)(ulong)Command.Pressed);
+            stream.Write((long)Command.Pressed);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Common.Network.Packets
 			Destination = stream.ReadString();
 			IssuingStation = stream.ReadString();
 			Date = stream.ReadDateTime();
-			Direction = (Direction)((byte)stream.ReadInt());
+			Direction = (Direction)stream.ReadInt();
 			IssueToTrain = stream.ReadBool();
 
 			SuccessState = stream.ReadInt();
@@ -58,7 +58,7 @@ namespace Common.Network.Packets
 			Destination = stream.ReadString();
 			IssuingStation = stream.ReadString();
 			Date = stream.ReadDateTime();
-			Direction = (Direction)((byte)stream.ReadInt());
+			Direction = (Direction)stream.ReadInt();
 			IssueToTrain = stream.ReadBool();
 
 			SuccessState = stream.ReadInt();
@@ -72,7 +72,7 @@ namespace Common.Network.Packets
 			stream.Write(Destination);
 			stream.Write(IssuingStation);
 			stream.Write(Date);
-			stream.Write((Int32)(byte)Direction);
+			stream.Write((Int32)Direction);
 			stream.Write(IssueToTrain);
 			stream.Write(SuccessState);
 			stream.Write(FailState);
