@@ -16,11 +16,9 @@ namespace Common.Network.Packets
             {
                 if (buffer.Length > 1024 && !firstsend)
                 {
-                    byte[] tempCompressed = null;
-                    try { tempCompressed = compressor.Compress(buffer); }
+                    try { compressed = compressor.Compress(buffer); }
                     catch { }
-                    isCompressed = (tempCompressed != null);
-                    compressed = tempCompressed;
+                    isCompressed = (compressed != null);
                 }
                 if (compressed == null)
                     compressed = buffer;
