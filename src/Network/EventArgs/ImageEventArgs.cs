@@ -6,8 +6,8 @@ namespace Common.Network.EventArgs
     public class ImageEventArgs : SpecialNetworkEventArgs
     {
         private ImagePacket imPacket;
-        public ImageEventArgs(NetworkManagerConnection socket, ImagePacket packet)
-            : base(socket)
+        public ImageEventArgs(NetworkManagerConnection sender, ImagePacket packet)
+            : base(sender)
         {
             this.imPacket = packet;
         }

@@ -6,8 +6,8 @@ namespace Common.Network.EventArgs
     public class NumberEntryEventArgs : SpecialNetworkEventArgs
     {
         private NumberEntryPacket packet; 
-        public NumberEntryEventArgs(NetworkManagerConnection socket, NumberEntryPacket packet)
-            : base(socket)
+        public NumberEntryEventArgs(NetworkManagerConnection sender, NumberEntryPacket packet)
+            : base(sender)
         {
             this.packet = packet; 
         }

@@ -7,7 +7,7 @@ namespace Common.Network.EventArgs
     /// </summary>
     public class TrainChosenEventArgs : SpecialNetworkEventArgs
     {
-        internal TrainChosenEventArgs(NetworkManagerConnection socket, Packets.TrainChosenPacket packet) : base(socket)
+        internal TrainChosenEventArgs(NetworkManagerConnection sender, Packets.TrainChosenPacket packet) : base(sender)
         {
             // Set.
             this.ButtonID = packet.ButtonID;

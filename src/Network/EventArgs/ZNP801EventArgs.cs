@@ -6,8 +6,8 @@ namespace Common.Network.EventArgs
     public class ZNP801EventArgs : SpecialNetworkEventArgs
     {
         private ZNP801Packet packet; 
-        public ZNP801EventArgs(NetworkManagerConnection socket, ZNP801Packet packet)
-            : base(socket)
+        public ZNP801EventArgs(NetworkManagerConnection sender, ZNP801Packet packet)
+            : base(sender)
         {
             this.packet = packet; 
         }
