@@ -8,7 +8,7 @@ namespace Common.Network.Packets
 {
     public class SetupDataPacket : INetworkPacket
     {
-        private Blinking[] mtBlinkItems;
+        private Blinking[] blinkingItems;
 
         internal SetupDataPacket()
         {
@@ -19,7 +19,7 @@ namespace Common.Network.Packets
             EngineeringWorks = null;
             HitPointRectangles = null;
             KnownTrainIDs = null;
-            mtBlinkItems = null;
+            blinkingItems = null;
             PanelImage = null;
             PauseState = true;
             SimDateTime = DateTime.MinValue;
@@ -45,7 +45,7 @@ namespace Common.Network.Packets
             TrainsUpcoming = trainsupcoming.ToArray();
             HitPointRectangles = hitpointrectangles.ToArray();
             SimDateTime = currentDateTime;
-            mtBlinkItems = new Blinking[0];
+            blinkingItems = new Blinking[0];
             Descriptors = descriptors.ToArray();
             DispatcherItems = dispatcherItems.ToArray();
             DispatcherAdditionalItems =dispatcherAdditionalItems.ToArray();
@@ -65,7 +65,7 @@ namespace Common.Network.Packets
             EngineeringWorks = engineeringworks.ToArray();
             TrainsCurrent = trainscurrent.ToArray();
             TrainsUpcoming = trainsupcoming.ToArray();
-            mtBlinkItems = blinkingitems.ToArray();
+            blinkingItems = blinkingitems.ToArray();
             HitPointRectangles = hitpointrectangles.ToArray();
             SimDateTime = currentDateTime;
             Descriptors = descriptors.ToArray();
@@ -172,7 +172,7 @@ namespace Common.Network.Packets
                 item.treeName = stream.ReadString();
                 blinkItems.Add(item);
             }
-            mtBlinkItems = blinkItems.ToArray();
+            blinkingItems = blinkItems.ToArray();
             stream.Read(out length);
 
             List<Rectangle> hitPointRectangles = new List<Rectangle>();
@@ -229,9 +229,9 @@ namespace Common.Network.Packets
 
             string trainIDLeft = stream.ReadString(), trainIDRight = stream.ReadString();
             CommElements state = (CommElements)stream.ReadLong();
-            short cL = stream.ReadShort(), cR = stream.ReadShort();
-            bool bS = stream.ReadBool(), iA = stream.ReadBool();
-            TelerailState = new CommSystemUpdate(cL,cR,trainIDLeft,trainIDRight,bS,iA,state);
+            short channelLeft = stream.ReadShort(), channelRight = stream.ReadShort();
+            bool blinkingSeeking = stream.ReadBool(), incomingAlarm = stream.ReadBool();
+            TelerailState = new CommSystemUpdate(channelLeft,channelRight,trainIDLeft,trainIDRight,blinkingSeeking,incomingAlarm,state);
 
             int activeCount = stream.ReadInt();
             int blinkingCount = stream.ReadInt();
@@ -293,8 +293,8 @@ namespace Common.Network.Packets
                 stream.Write(trn.type);
             }
 
-            stream.Write(mtBlinkItems.Length);
-            foreach (Blinking item in mtBlinkItems)
+            stream.Write(blinkingItems.Length);
+            foreach (Blinking item in blinkingItems)
             {
                 PanelUpdatePacket.WriteParams(item.A, stream);
                 PanelUpdatePacket.WriteParams(item.B, stream);
