@@ -51,7 +51,7 @@ namespace Common.Meteorology
             // get the high and low for the current month
             if (monthyHighs.ContainsKey(currentDateTime.Month))
             {
-                DailyHighLow values = (DailyHighLow)monthyHighs[currentDateTime.Month];
+                DailyHighLow values = monthyHighs[currentDateTime.Month];
                 
                 // get the range between hi and lo for the day
                 if (currentDateTime.Hour >= MIN_HOUR &&

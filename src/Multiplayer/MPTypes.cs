@@ -682,7 +682,7 @@ namespace Common.Multiplayer
                 IsCoverSignal = stream.ReadBool();
                 HasARouteLock = stream.ReadBool();
                 this.isTrainRouteAndProceed = stream.ReadBool();
-                Classification = (TileTypes.SignalClassification)(Convert.ToInt32(stream.ReadByte()));
+                Classification = (TileTypes.SignalClassification)stream.ReadByte();
                 this.hasNextMainSignal = stream.ReadBool();
                 this.DistanceToNextMainSignalWithinLimits = stream.ReadBool();
                 this.NextMainShowsRealClearAspect = stream.ReadBool();
@@ -772,8 +772,8 @@ namespace Common.Multiplayer
                 LinkedTrack = stream.ReadString();
                 LinkedTrackOccupied = stream.ReadBool();
                 BaseShouldBeLit = stream.ReadBool();
-                SwitchStateRealLife = (State)(Convert.ToInt32(stream.ReadByte()));
-                CommandedState = (State)(Convert.ToInt32(stream.ReadByte()));
+                SwitchStateRealLife = (State)stream.ReadByte();
+                CommandedState = (State)stream.ReadByte();
                 NormalReverseShouldBeLit = stream.ReadBool();
                 LockedLightShouldBeLit = stream.ReadBool();
                 ManualLocked = stream.ReadBool();

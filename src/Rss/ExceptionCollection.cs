@@ -23,7 +23,7 @@ namespace Rss
 			// The cast throws InvalidCastException if something other than an Exception entered
 			// through the IList interface.
 			get { return (Exception) List[index]; }
-			set { List[index] = (Exception) value; }
+			set { List[index] = value; }
 		}
 
 		/// <summary>

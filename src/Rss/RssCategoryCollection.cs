@@ -18,7 +18,7 @@ namespace Rss
 			// Cast from the untyped backing list. An object of another type added through the
 			// IList interface throws InvalidCastException here.
 			get { return (RssCategory) List[index]; }
-			set { List[index] = (RssCategory) value; }
+			set { List[index] = value; }
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Rss
 			// This cast throws InvalidCastException if another type entered through the IList
 			// interface.
 			get { return (RssFeed) List[index]; }
-			set { List[index] = (RssFeed) value; }
+			set { List[index] = value; }
 		}
 		
 		/// <summary>

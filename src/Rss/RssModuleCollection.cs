@@ -17,7 +17,7 @@ namespace Rss
 			// A non-RssModule stored through the IList interface makes this cast throw
 			// InvalidCastException.
 			get { return (RssModule) List[index]; }
-			set { List[index] = (RssModule) value; }
+			set { List[index] = value; }
 		}
 
 		/// <summary>
