@@ -30,14 +30,14 @@ namespace Common.Meteorology
         private const double DEFAULT_TEMPERATURE = 15;
         private const double MIN_HOUR = 4.0;
         private const double MAX_HOUR = 13.0;
-        private Dictionary<int, DailyHighLow> monthyHighs;
+        private Dictionary<int, DailyHighLow> monthlyHighLows;
 
         #endregion
         #region ----- Constructor -----
 
         public Temperature()
         {
-            monthyHighs = new Dictionary<int, DailyHighLow>();
+            monthlyHighLows = new Dictionary<int, DailyHighLow>();
         }
 
         #endregion
@@ -49,9 +49,9 @@ namespace Common.Meteorology
             double temp = DEFAULT_TEMPERATURE;
 
             // get the high and low for the current month
-            if (monthyHighs.ContainsKey(currentDateTime.Month))
+            if (monthlyHighLows.ContainsKey(currentDateTime.Month))
             {
-                DailyHighLow values = monthyHighs[currentDateTime.Month];
+                DailyHighLow values = monthlyHighLows[currentDateTime.Month];
                 
                 // get the range between hi and lo for the day
                 if (currentDateTime.Hour >= MIN_HOUR &&
@@ -87,8 +87,8 @@ namespace Common.Meteorology
         /// </summary>
         public void SetMonthlyTemp(int month, int high, int low)
         {
-            if (!monthyHighs.ContainsKey(month)) 
-                monthyHighs.Add(month, new DailyHighLow(high, low));
+            if (!monthlyHighLows.ContainsKey(month)) 
+                monthlyHighLows.Add(month, new DailyHighLow(high, low));
         }
 
         #endregion

@@ -239,8 +239,8 @@ using VectorUI;
 
         private object locker = new object();
         private System.Security.Cryptography.SHA1 hasher;
-        private List<MPTypes.PanelUpdate> lmtPanelUpdates = new List<MPTypes.PanelUpdate>();
-        private bool bCollectPanelUpdates = false;
+        private List<MPTypes.PanelUpdate> collectedPanelUpdates = new List<MPTypes.PanelUpdate>();
+        private bool collectingPanelUpdates = false;
         private List<string> knownTrainIDs;
         public List<MPTypes.ConvoButton> bufferedConvoUpdates = new List<MPTypes.ConvoButton>();
         private Dictionary<string, List<NetworkManagerConnection>> recentRequests;
@@ -252,7 +252,7 @@ using VectorUI;
         private Dictionary<string, MPTypes.MPSwitch> switchCache = new Dictionary<string, MPTypes.MPSwitch>();
         private Dictionary<string, MPTypes.MPDistantSignal> distantSignalCache = new Dictionary<string, MPTypes.MPDistantSignal>();
         private Dictionary<string, MPTypes.MPRRCrossing> crossingCache = new Dictionary<string, MPTypes.MPRRCrossing>();
-        private int IsCollectingTiles = 0;
+        private int tileCollectDepth = 0;
         private List<MPTypes.MPTrack> BulkUpdateTracks = new List<MPTypes.MPTrack>();
         private List<MPTypes.MPSwitch> BulkUpdateSwitches = new List<MPTypes.MPSwitch>();
         private List<MPTypes.MPSignal> BulkUpdateSignals = new List<MPTypes.MPSignal>();
@@ -498,9 +498,9 @@ using VectorUI;
                     }
                 }
                 // While collecting, draws are queued and sent together by EndCollectPanelUpdates.
-                if (this.bCollectPanelUpdates)
+                if (this.collectingPanelUpdates)
                 {
-                    this.lmtPanelUpdates.Add(new MPTypes.PanelUpdate(_params, location, treeName, erase));
+                    this.collectedPanelUpdates.Add(new MPTypes.PanelUpdate(_params, location, treeName, erase));
                 }
                 else if (onPanelDataUpdate != null)
                 {
@@ -524,7 +524,7 @@ using VectorUI;
         {
             if (this.Enabled)
             {
-                this.bCollectPanelUpdates = true;
+                this.collectingPanelUpdates = true;
             }
         }
         /// <summary>
@@ -533,25 +533,25 @@ using VectorUI;
         /// </summary>
         public void EndCollectPanelUpdates()
         {
-            if (this.Enabled && this.bCollectPanelUpdates)
+            if (this.Enabled && this.collectingPanelUpdates)
             {
-                if (this.lmtPanelUpdates.Count > 0)
+                if (this.collectedPanelUpdates.Count > 0)
                 {
-                    if (this.lmtPanelUpdates.Count == 1)
+                    if (this.collectedPanelUpdates.Count == 1)
                     {
                         if (onPanelDataUpdate != null)
                         {
-                            onPanelDataUpdate(this.lmtPanelUpdates[0]);
+                            onPanelDataUpdate(this.collectedPanelUpdates[0]);
                         }
                     }
                     else if (onSuperPanelDataUpdate != null)
                     {
-                        onSuperPanelDataUpdate(this.lmtPanelUpdates.ToArray());
+                        onSuperPanelDataUpdate(this.collectedPanelUpdates.ToArray());
                     }
                     // Queued updates are dropped even when no handler is attached.
-                    this.lmtPanelUpdates.Clear();
+                    this.collectedPanelUpdates.Clear();
                 }
-                this.bCollectPanelUpdates = false;
+                this.collectingPanelUpdates = false;
             }
         }
         /// <summary>
@@ -992,7 +992,7 @@ using VectorUI;
             // as a change.
             if (onUpdateTrack != null && IsSimObjDifferent(track))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     // Only the newest state per tile name is kept in the batch, so a tile that
                     // changes several times during one batch is sent once with its last state.
@@ -1009,7 +1009,7 @@ using VectorUI;
         {
             if (onUpdateRRCrossing != null && IsSimObjDifferent(crossing))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateRRCrossings.RemoveAll(xing => xing.Name == crossing.Name); // remove multiple updates
                     BulkUpdateRRCrossings.Add(crossing);
@@ -1027,7 +1027,7 @@ using VectorUI;
             // filled here.
             if (onUpdateSwitch != null)
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateSwitches.RemoveAll(mpsw => mpsw.Name == sw.Name);
                     BulkUpdateSwitches.Add(sw);
@@ -1042,7 +1042,7 @@ using VectorUI;
         {
             if (onUpdateSignal != null && IsSimObjDifferent(signal))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateSignals.RemoveAll(mpsig => mpsig.Name == signal.Name);
                     BulkUpdateSignals.Add(signal);
@@ -1057,7 +1057,7 @@ using VectorUI;
         {
             if (onUpdateDistantSignal != null && IsSimObjDifferent(dist))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateDistantSignals.RemoveAll(mpsig => mpsig.Name == dist.Name);
                     BulkUpdateDistantSignals.Add(dist);
@@ -1170,7 +1170,7 @@ using VectorUI;
             {
                 // The buffers are cleared only on the outermost Begin, so nested Begin/End pairs
                 // add to one batch instead of wiping what an outer caller collected.
-                if (IsCollectingTiles == 0)
+                if (tileCollectDepth == 0)
                 {
                     BulkUpdateTracks.Clear();
                     BulkUpdateSignals.Clear();
@@ -1180,7 +1180,7 @@ using VectorUI;
                 }
                 // This is a nesting depth, not a flag: each Begin must be matched by one End
                 // before the batch is sent.
-                IsCollectingTiles++;
+                tileCollectDepth++;
             }
         }
         public void EndCollectTileUpdates()
@@ -1189,10 +1189,10 @@ using VectorUI;
             {
                 // An End without a matching Begin drives the counter to zero or below; it is reset
                 // to zero and a batch is still raised, possibly with empty lists.
-                IsCollectingTiles--;
-                if (IsCollectingTiles <= 0)
+                tileCollectDepth--;
+                if (tileCollectDepth <= 0)
                 {
-                    IsCollectingTiles = 0;
+                    tileCollectDepth = 0;
                     // Copies of the buffers are passed so the Clear calls that follow cannot empty
                     // the lists a handler holds on to.
                     this.onBulkUpdate(
