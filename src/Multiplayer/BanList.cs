@@ -65,29 +65,29 @@ namespace Common.Multiplayer
         /// </summary>
         public bool ContainsName(string name)
         {
-            bool founded = false;
+            bool found = false;
             foreach (BanItem item in this.list)
             {
                 if (item.name == name)
                 {
-                    founded = true;
+                    found = true;
                     break;
                 }
             }
-            return founded;
+            return found;
         }
         public bool ContainsAddress(string address)
         {
-            bool founded = false;
+            bool found = false;
             foreach (BanItem item in this.list)
             {
                 if (item.address == address)
                 {
-                    founded = true;
+                    found = true;
                     break;
                 }
             }
-            return founded;
+            return found;
         }
 
         #endregion        

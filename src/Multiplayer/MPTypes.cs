@@ -566,9 +566,9 @@ namespace Common.Multiplayer
                 stream.Read(out count);
                 for (Int32 i = 0; i < count; i++)
                 {
-                    MPRRCrossing mpSig = new MPRRCrossing();
-                    mpSig.Read(stream);
-                    this.RRCrossings.Add(mpSig);
+                    MPRRCrossing mpCrossing = new MPRRCrossing();
+                    mpCrossing.Read(stream);
+                    this.RRCrossings.Add(mpCrossing);
                 }
             }
         }

@@ -426,8 +426,8 @@ using VectorUI;
                     // The incoming array is copied into a new list so sorting does not reorder the
                     // caller's array; both sides are sorted by trainID so the same set in a
                     // different order hashes the same.
-                    List<MPTypes.TrainCurrent> oldItems = new List<MPTypes.TrainCurrent>(items);
-                    oldItems.Sort(CompareCurrentTrains);
+                    List<MPTypes.TrainCurrent> newItems = new List<MPTypes.TrainCurrent>(items);
+                    newItems.Sort(CompareCurrentTrains);
                     // This sorts the stored CurrentTrains in place, so after any call the stored
                     // list is ordered by trainID even when nothing changed.
                     CurrentTrains.Sort(CompareCurrentTrains);
@@ -435,7 +435,7 @@ using VectorUI;
                     // count as equal only when the concatenated ToString output matches; fields
                     // left out of ToString are not compared.
                     string hashString = Hash(CurrentTrains);
-                    string hashNewString = Hash(oldItems);
+                    string hashNewString = Hash(newItems);
                     if (hashString != hashNewString)
                     {
                         ret = true;

@@ -79,13 +79,13 @@ namespace Common.Multiplayer
             try
             {
                 doc.LoadXml(data);
-                XmlNodeList ch = doc.GetElementsByTagName("servers");
+                XmlNodeList serverLists = doc.GetElementsByTagName("servers");
 
                 // Entries are read only when exactly one "servers" element exists; otherwise the
                 // list stays empty.
-                if (ch.Count == 1)
+                if (serverLists.Count == 1)
                 {
-                    XmlNodeList nodes = ch[0].ChildNodes;
+                    XmlNodeList nodes = serverLists[0].ChildNodes;
 
                     foreach (XmlNode node in nodes)
                     {

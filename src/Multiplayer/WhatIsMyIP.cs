@@ -27,11 +27,11 @@ namespace Common.Multiplayer
             if (e.Cancelled || e.Error != null)
                 return;
 
-            IPAddress a = null;
+            IPAddress address = null;
             // The raw body must be just the address; surrounding whitespace or markup makes
             // TryParse fail and no event is raised.
-            if (IPAddress.TryParse(e.Result, out a))
-                if (onResult != null) onResult(a);
+            if (IPAddress.TryParse(e.Result, out address))
+                if (onResult != null) onResult(address);
         }
 
         public void Dispose()
