@@ -88,7 +88,7 @@ namespace RssFeedList
             // errorMessage
             // 
             this.errorMessage.IsBalloon = true;
-            this.errorMessage.Popup += new System.Windows.Forms.PopupEventHandler(this.toolTip1_Popup);
+            this.errorMessage.Popup += new System.Windows.Forms.PopupEventHandler(this.errorMessage_Popup);
             // 
             // RssFeedList
             // 

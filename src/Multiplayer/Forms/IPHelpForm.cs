@@ -80,7 +80,7 @@ namespace Common.Multiplayer.Forms
         }
 
         ///Cancel
-        private void button4_Click(object sender,EventArgs e)
+        private void cancelButton_Click(object sender,EventArgs e)
         {
             // Cancel leaves an empty string, not null.
             IPAddress="";
@@ -89,7 +89,7 @@ namespace Common.Multiplayer.Forms
         }
 
         ///Set IP to LAN address
-        private void button1_Click(object sender,EventArgs e)
+        private void lanUseButton_Click(object sender,EventArgs e)
         {
             IPAddress=LANAddress;
             DialogResult=DialogResult.OK;
@@ -97,7 +97,7 @@ namespace Common.Multiplayer.Forms
         }
 
         ///Set IP address to WAN address
-        private void button2_Click(object sender,EventArgs e)
+        private void wanUseButton_Click(object sender,EventArgs e)
         {
             // The reply handler enables this button once WANAddress holds a validated address.
             IPAddress=WANAddress;
@@ -106,7 +106,7 @@ namespace Common.Multiplayer.Forms
         }
         
         ///Redetect WAN IP address
-        private void button3_Click(object sender,EventArgs e)
+        private void detectButton_Click(object sender,EventArgs e)
         {
             BeginGetWanAddress();
         }
@@ -243,7 +243,7 @@ namespace Common.Multiplayer.Forms
             this.lanUseButton.BackgroundImage=null;
             this.lanUseButton.Name="lanUseButton";
             this.lanUseButton.UseVisualStyleBackColor=true;
-            this.lanUseButton.Click+=new System.EventHandler( this.button1_Click );
+            this.lanUseButton.Click+=new System.EventHandler( this.lanUseButton_Click );
             // 
             // label6
             // 
@@ -267,7 +267,7 @@ namespace Common.Multiplayer.Forms
             this.wanUseButton.BackgroundImage=null;
             this.wanUseButton.Name="wanUseButton";
             this.wanUseButton.UseVisualStyleBackColor=true;
-            this.wanUseButton.Click+=new System.EventHandler( this.button2_Click );
+            this.wanUseButton.Click+=new System.EventHandler( this.wanUseButton_Click );
             // 
             // detectButton
             // 
@@ -277,7 +277,7 @@ namespace Common.Multiplayer.Forms
             this.detectButton.BackgroundImage=null;
             this.detectButton.Name="detectButton";
             this.detectButton.UseVisualStyleBackColor=true;
-            this.detectButton.Click+=new System.EventHandler( this.button3_Click );
+            this.detectButton.Click+=new System.EventHandler( this.detectButton_Click );
             // 
             // cancelButton
             // 
@@ -287,7 +287,7 @@ namespace Common.Multiplayer.Forms
             this.cancelButton.BackgroundImage=null;
             this.cancelButton.Name="cancelButton";
             this.cancelButton.UseVisualStyleBackColor=true;
-            this.cancelButton.Click+=new System.EventHandler( this.button4_Click );
+            this.cancelButton.Click+=new System.EventHandler( this.cancelButton_Click );
             // 
             // comboBox1
             // 
