@@ -148,8 +148,7 @@ using VectorUI;
                 List<MPTypes.DispatcherAdditional> tempDispatchAdditional = new List<MPTypes.DispatcherAdditional>();
                 foreach (var item in DispatcherProps)
                 {
-                    var dispAdd = new MPTypes.DispatcherAdditional(item.Key, item.Value.future, item.Value.past, item.Value.line0, item.Value.line1);
-                    tempDispatchAdditional.Add(dispAdd);
+                    tempDispatchAdditional.Add(new MPTypes.DispatcherAdditional(item.Key, item.Value.future, item.Value.past, item.Value.line0, item.Value.line1));
                 }
                 return tempDispatchAdditional;
             }

@@ -77,10 +77,9 @@ namespace Common.Multiplayer
         {
             // Subitems fill the columns in designer order: Health gets LastSeen, Up Time gets
             // UpTime, and Open gets a fixed "---".
-            ListViewItem listitem=new ListViewItem( item.Application ) {
+            return new ListViewItem( item.Application ) {
                     SubItems={ item.LastSeen.ToString(),item.UpTime.ToString(),"---" }
                 };
-            return listitem;
         }
 
         ///Our dispose method
