@@ -148,8 +148,7 @@ using VectorUI;
                 List<MPTypes.DispatcherAdditional> tempDispatchAdditional = new List<MPTypes.DispatcherAdditional>();
                 foreach (var item in DispatcherProps)
                 {
-                    var dispAdd = new MPTypes.DispatcherAdditional(item.Key, item.Value.future, item.Value.past, item.Value.line0, item.Value.line1);
-                    tempDispatchAdditional.Add(dispAdd);
+                    tempDispatchAdditional.Add(new MPTypes.DispatcherAdditional(item.Key, item.Value.future, item.Value.past, item.Value.line0, item.Value.line1));
                 }
                 return tempDispatchAdditional;
             }
@@ -239,8 +238,8 @@ using VectorUI;
 
         private object locker = new object();
         private System.Security.Cryptography.SHA1 hasher;
-        private List<MPTypes.PanelUpdate> lmtPanelUpdates = new List<MPTypes.PanelUpdate>();
-        private bool bCollectPanelUpdates = false;
+        private List<MPTypes.PanelUpdate> collectedPanelUpdates = new List<MPTypes.PanelUpdate>();
+        private bool collectingPanelUpdates = false;
         private List<string> knownTrainIDs;
         public List<MPTypes.ConvoButton> bufferedConvoUpdates = new List<MPTypes.ConvoButton>();
         private Dictionary<string, List<NetworkManagerConnection>> recentRequests;
@@ -252,7 +251,7 @@ using VectorUI;
         private Dictionary<string, MPTypes.MPSwitch> switchCache = new Dictionary<string, MPTypes.MPSwitch>();
         private Dictionary<string, MPTypes.MPDistantSignal> distantSignalCache = new Dictionary<string, MPTypes.MPDistantSignal>();
         private Dictionary<string, MPTypes.MPRRCrossing> crossingCache = new Dictionary<string, MPTypes.MPRRCrossing>();
-        private int IsCollectingTiles = 0;
+        private int tileCollectDepth = 0;
         private List<MPTypes.MPTrack> BulkUpdateTracks = new List<MPTypes.MPTrack>();
         private List<MPTypes.MPSwitch> BulkUpdateSwitches = new List<MPTypes.MPSwitch>();
         private List<MPTypes.MPSignal> BulkUpdateSignals = new List<MPTypes.MPSignal>();
@@ -426,8 +425,8 @@ using VectorUI;
                     // The incoming array is copied into a new list so sorting does not reorder the
                     // caller's array; both sides are sorted by trainID so the same set in a
                     // different order hashes the same.
-                    List<MPTypes.TrainCurrent> oldItems = new List<MPTypes.TrainCurrent>(items);
-                    oldItems.Sort(CompareCurrentTrains);
+                    List<MPTypes.TrainCurrent> newItems = new List<MPTypes.TrainCurrent>(items);
+                    newItems.Sort(CompareCurrentTrains);
                     // This sorts the stored CurrentTrains in place, so after any call the stored
                     // list is ordered by trainID even when nothing changed.
                     CurrentTrains.Sort(CompareCurrentTrains);
@@ -435,7 +434,7 @@ using VectorUI;
                     // count as equal only when the concatenated ToString output matches; fields
                     // left out of ToString are not compared.
                     string hashString = Hash(CurrentTrains);
-                    string hashNewString = Hash(oldItems);
+                    string hashNewString = Hash(newItems);
                     if (hashString != hashNewString)
                     {
                         ret = true;
@@ -498,9 +497,9 @@ using VectorUI;
                     }
                 }
                 // While collecting, draws are queued and sent together by EndCollectPanelUpdates.
-                if (this.bCollectPanelUpdates)
+                if (this.collectingPanelUpdates)
                 {
-                    this.lmtPanelUpdates.Add(new MPTypes.PanelUpdate(_params, location, treeName, erase));
+                    this.collectedPanelUpdates.Add(new MPTypes.PanelUpdate(_params, location, treeName, erase));
                 }
                 else if (onPanelDataUpdate != null)
                 {
@@ -524,7 +523,7 @@ using VectorUI;
         {
             if (this.Enabled)
             {
-                this.bCollectPanelUpdates = true;
+                this.collectingPanelUpdates = true;
             }
         }
         /// <summary>
@@ -533,25 +532,25 @@ using VectorUI;
         /// </summary>
         public void EndCollectPanelUpdates()
         {
-            if (this.Enabled && this.bCollectPanelUpdates)
+            if (this.Enabled && this.collectingPanelUpdates)
             {
-                if (this.lmtPanelUpdates.Count > 0)
+                if (this.collectedPanelUpdates.Count > 0)
                 {
-                    if (this.lmtPanelUpdates.Count == 1)
+                    if (this.collectedPanelUpdates.Count == 1)
                     {
                         if (onPanelDataUpdate != null)
                         {
-                            onPanelDataUpdate(this.lmtPanelUpdates[0]);
+                            onPanelDataUpdate(this.collectedPanelUpdates[0]);
                         }
                     }
                     else if (onSuperPanelDataUpdate != null)
                     {
-                        onSuperPanelDataUpdate(this.lmtPanelUpdates.ToArray());
+                        onSuperPanelDataUpdate(this.collectedPanelUpdates.ToArray());
                     }
                     // Queued updates are dropped even when no handler is attached.
-                    this.lmtPanelUpdates.Clear();
+                    this.collectedPanelUpdates.Clear();
                 }
-                this.bCollectPanelUpdates = false;
+                this.collectingPanelUpdates = false;
             }
         }
         /// <summary>
@@ -992,7 +991,7 @@ using VectorUI;
             // as a change.
             if (onUpdateTrack != null && IsSimObjDifferent(track))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     // Only the newest state per tile name is kept in the batch, so a tile that
                     // changes several times during one batch is sent once with its last state.
@@ -1009,7 +1008,7 @@ using VectorUI;
         {
             if (onUpdateRRCrossing != null && IsSimObjDifferent(crossing))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateRRCrossings.RemoveAll(xing => xing.Name == crossing.Name); // remove multiple updates
                     BulkUpdateRRCrossings.Add(crossing);
@@ -1027,7 +1026,7 @@ using VectorUI;
             // filled here.
             if (onUpdateSwitch != null)
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateSwitches.RemoveAll(mpsw => mpsw.Name == sw.Name);
                     BulkUpdateSwitches.Add(sw);
@@ -1042,7 +1041,7 @@ using VectorUI;
         {
             if (onUpdateSignal != null && IsSimObjDifferent(signal))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateSignals.RemoveAll(mpsig => mpsig.Name == signal.Name);
                     BulkUpdateSignals.Add(signal);
@@ -1057,7 +1056,7 @@ using VectorUI;
         {
             if (onUpdateDistantSignal != null && IsSimObjDifferent(dist))
             {
-                if (IsCollectingTiles > 0)
+                if (tileCollectDepth > 0)
                 {
                     BulkUpdateDistantSignals.RemoveAll(mpsig => mpsig.Name == dist.Name);
                     BulkUpdateDistantSignals.Add(dist);
@@ -1170,7 +1169,7 @@ using VectorUI;
             {
                 // The buffers are cleared only on the outermost Begin, so nested Begin/End pairs
                 // add to one batch instead of wiping what an outer caller collected.
-                if (IsCollectingTiles == 0)
+                if (tileCollectDepth == 0)
                 {
                     BulkUpdateTracks.Clear();
                     BulkUpdateSignals.Clear();
@@ -1180,7 +1179,7 @@ using VectorUI;
                 }
                 // This is a nesting depth, not a flag: each Begin must be matched by one End
                 // before the batch is sent.
-                IsCollectingTiles++;
+                tileCollectDepth++;
             }
         }
         public void EndCollectTileUpdates()
@@ -1189,10 +1188,10 @@ using VectorUI;
             {
                 // An End without a matching Begin drives the counter to zero or below; it is reset
                 // to zero and a batch is still raised, possibly with empty lists.
-                IsCollectingTiles--;
-                if (IsCollectingTiles <= 0)
+                tileCollectDepth--;
+                if (tileCollectDepth <= 0)
                 {
-                    IsCollectingTiles = 0;
+                    tileCollectDepth = 0;
                     // Copies of the buffers are passed so the Clear calls that follow cannot empty
                     // the lists a handler holds on to.
                     this.onBulkUpdate(
