@@ -127,7 +127,6 @@ namespace Common.Network.Sockets
 		/// </summary>
 		private int iPort;
 
-		#region KeepMe
 		/// <summary>
 		/// Standard constructor for the IxrefenSocket class.
 		/// </summary>
@@ -163,9 +162,7 @@ namespace Common.Network.Sockets
 			// the state object; only an explicit Dispose releases them.
 			this.Dispose( false );
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Method to accept new connections.
 		/// </summary>
@@ -223,9 +220,7 @@ namespace Common.Network.Sockets
 				this.SignalError( ex );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Asynchronous callback after receiving an accept trial.
 		/// </summary>
@@ -268,9 +263,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Address used for Connect() and Listen(). Trying to change this while connected throws an exception.
 		/// To reuse an closed, disposed or uninitialized object a assignment is needed.
@@ -301,9 +294,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Method to change the state of the socket connection.
 		/// State changes signalling every state change if the states differ from each other.
@@ -335,9 +326,7 @@ namespace Common.Network.Sockets
 				this.SignalStateChanged( oldstate, socketstate );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Method to close a current remote connection.
 		/// </summary>
@@ -364,9 +353,7 @@ namespace Common.Network.Sockets
 				sasState.Unlock();
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Connect to a remote host using address and port.
 		/// </summary>
@@ -404,9 +391,7 @@ namespace Common.Network.Sockets
 				System.Net.Dns.BeginGetHostEntry( address, new AsyncCallback( this.GetHostEntryCallback ), sasState );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Asynchronous callback after receiving an connection trial response.
 		/// </summary>
@@ -435,7 +420,6 @@ namespace Common.Network.Sockets
 				this.SignalSessionConnected( exError );
 			}
 		}
-		#endregion
 
 
 		/// <summary>
@@ -446,7 +430,6 @@ namespace Common.Network.Sockets
 			this.Dispose( true );
 		}
 
-		#region KeepMe
 		/// <summary>
 		/// Overload method to cleanup user defined resources.
 		/// </summary>
@@ -496,9 +479,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 
 		/// <summary>
 		/// Asynchronous callback after receiving an host ip response.
@@ -567,9 +548,7 @@ namespace Common.Network.Sockets
 				this.SignalSessionConnected( exError );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Return true, if the local client is currently connected with another remote host/service.
 		/// </summary>
@@ -581,9 +560,7 @@ namespace Common.Network.Sockets
 				return State == IxrefenSocketState.Connected;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Value that signals the instance is already disposing.
 		/// </summary>
@@ -594,9 +571,7 @@ namespace Common.Network.Sockets
 				return this.bDisposing;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Binds the sasState.Socket to "0.0.0.0:port" and starts listening.
 		/// </summary>
@@ -661,9 +636,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Maximum port. This is a constant.
 		/// </summary>
@@ -686,9 +659,7 @@ namespace Common.Network.Sockets
 				return IPEndPoint.MinPort;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Method shifts stream content to zero position and places stream at new end.
 		/// </summary>
@@ -718,9 +689,7 @@ namespace Common.Network.Sockets
 			stream.SetLength( lPosition );
 			stream.Seek( 0, SeekOrigin.Begin );
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Port used for Connect() and Listen(). Trying to change this while connected throws an exception.
 		/// To reuse an closed, disposed or uninitialized object a assignment is needed.
@@ -751,9 +720,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Asynchronous event raising method to boost performance.
 		/// </summary>
@@ -783,9 +750,7 @@ namespace Common.Network.Sockets
 				this.SignalError( exError );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Raises a event by using a thread.
 		/// </summary>
@@ -828,9 +793,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Invokes all eventhandler for specified event.
 		/// </summary>
@@ -850,9 +813,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Reads a 4-byte int in machine byte order through BitConverter and returns 0 when fewer
 		/// than 4 bytes remain. Example: on a little-endian machine the bytes 05 00 00 00 read as
@@ -870,7 +831,6 @@ namespace Common.Network.Sockets
 
 			return returnValue;
 		}
-		#endregion
 
 		/// <summary>
 		/// Reads incoming data and returns null if no complete message is available.
@@ -922,7 +882,6 @@ namespace Common.Network.Sockets
 			return baReceived;
 		}
 
-		#region KeepMe
 		/// <summary>
 		/// Asynchronous receive callback
 		/// </summary>
@@ -973,9 +932,7 @@ namespace Common.Network.Sockets
 				SignalSessionClosed( exError );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Use this method to send data to a connected remoted host.
 		/// Doesn't necessarily call the OnDataSended after operation.
@@ -1055,9 +1012,7 @@ namespace Common.Network.Sockets
 			this.SignalError( exError );
 			return returnValue;
 		}
-		#endregion
 
-		#region KeepMe
 		private void SendCallback( IAsyncResult arResult )
 		{
 			IxrefenSocketAsyncState state = (IxrefenSocketAsyncState) arResult.AsyncState;
@@ -1107,9 +1062,7 @@ namespace Common.Network.Sockets
 				SignalDataSended( exError );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// If there is no handler, or during dispose, this falls back to SignalError, which ignores
 		/// a null exception, so a successful receive without a handler is not reported.
@@ -1130,9 +1083,7 @@ namespace Common.Network.Sockets
 			}
 			this.SignalError( exception );
 		}
-		#endregion
 
-		#region KeepMe
 		protected void SignalDataSended( Exception exception )
 		{
 			if ( !this.Disposing )
@@ -1149,9 +1100,7 @@ namespace Common.Network.Sockets
 			}
 			this.SignalError( exception );
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Without an OnError handler the exception is rethrown on the calling thread, which in the
 		/// socket callbacks is a pool thread.
@@ -1174,9 +1123,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		protected void SignalSessionAvailable( IxrefenSocketAcceptEventArgs e )
 		{
 			if ( !this.Disposing )
@@ -1209,9 +1156,7 @@ namespace Common.Network.Sockets
 				e.Dispose();
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		protected void SignalSessionClosed( Exception exception )
 		{
 			if ( !this.Disposing )
@@ -1229,9 +1174,7 @@ namespace Common.Network.Sockets
 			// Closed is set even while disposing, which is what ends the wait loop in Dispose.
 			ChangeState( sasState, IxrefenSocketState.Closed );
 		}
-		#endregion
 
-		#region KeepMe
 		protected void SignalSessionConnected( Exception exception )
 		{
 			if ( !this.Disposing )
@@ -1253,9 +1196,7 @@ namespace Common.Network.Sockets
 				ChangeState( sasState, IxrefenSocketState.Closed );
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		protected void SignalStateChanged( IxrefenSocketState oldstate, IxrefenSocketState newstate )
 		{
 			if ( !this.Disposing )
@@ -1266,9 +1207,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Return the current state of connection.
 		/// </summary>
@@ -1298,9 +1237,7 @@ namespace Common.Network.Sockets
 				return returnValue;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Performs the conversion of a int to a byte array.
 		/// </summary>
@@ -1312,7 +1249,6 @@ namespace Common.Network.Sockets
 			byte[] bBuffer = BitConverter.GetBytes( value );
 			stream.Write( bBuffer, 0, bBuffer.Length );
 		}
-		#endregion
 
 		/// <summary>
 		/// Delegate to handle the asynchronous event raising method.

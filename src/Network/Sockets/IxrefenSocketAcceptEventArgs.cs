@@ -64,7 +64,6 @@ namespace Common.Network.Sockets
 			Dispose( true );
 		}
 
-		#region KeepMe
 		/// <summary>
 		/// Overrideable method to destroy outside allocated resources.
 		/// </summary>
@@ -87,9 +86,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Return if this object was disposed.
 		/// </summary>
@@ -100,9 +97,7 @@ namespace Common.Network.Sockets
 				return this.bDisposed;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Scalar value that signals us having an active socket connection.
 		/// </summary>
@@ -113,9 +108,7 @@ namespace Common.Network.Sockets
 				return this.soSocket != null;
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Method to reject an incoming connection.
 		/// </summary>
@@ -132,9 +125,7 @@ namespace Common.Network.Sockets
 				}
 			}
 		}
-		#endregion
 
-		#region KeepMe
 		/// <summary>
 		/// Getter method that is used to hand over the object on upper layer classes.
 		/// </summary>
@@ -148,6 +139,5 @@ namespace Common.Network.Sockets
 				return this.soSocket;
 			}
 		}
-		#endregion
 	}
 }

@@ -76,8 +76,6 @@ namespace Common.Network.Sockets
 		}
 
 
-		#region KeepMe
-
 		/// <summary>
 		/// Gives you the most recent occured exception object. Maybe null.
 		/// </summary>
@@ -146,6 +144,5 @@ namespace Common.Network.Sockets
 				return sErrorMessage;
 			}
 		}
-		#endregion
 	}
 }
