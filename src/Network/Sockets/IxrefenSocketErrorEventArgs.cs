@@ -1,5 +1,5 @@
 //
-// IxrefenSocketError.cs
+// IxrefenSocketErrorEventArgs.cs
 //
 
 
