@@ -20,12 +20,12 @@ namespace Common.Network.Broadcast
 		};
 		static object[] properties = 
 		{
-			(int)(1 << 23),
-			(int)2,
-			(int)3,
-			(int)0,
-			(int)2,
-			(int)128,
+			1 << 23,
+			2,
+			3,
+			0,
+			2,
+			128,
 			"bt4",
 			false
 		};
