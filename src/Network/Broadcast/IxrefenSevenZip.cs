@@ -30,37 +30,37 @@ namespace Common.Network.Broadcast
 			false
 		};
 
-		public static void Encode(Stream s1, Stream s2)
+		public static void Encode(Stream from, Stream to)
 		{
 			Encoder encoder = new Encoder();
 			encoder.SetCoderProperties(propIDs, properties);
-			encoder.WriteCoderProperties(s2);
-			Int64 fileSize = s1.Length;
+			encoder.WriteCoderProperties(to);
+			Int64 fileSize = from.Length;
 			for (int i = 0; i < 8; i++)
 			{
-				s2.WriteByte((Byte)(fileSize >> (8 * i)));
+				to.WriteByte((Byte)(fileSize >> (8 * i)));
 			}
-			encoder.Code(s1, s2, -1, -1, null);
+			encoder.Code(from, to, -1, -1, null);
 		}
 
-		public static void Decode(Stream From, Stream To)
+		public static void Decode(Stream from, Stream to)
 		{
 			Decoder decoder = new Decoder();
-			byte[] B = new byte[5];
-			From.Read(B, 0, B.Length);
+			byte[] decoderProperties = new byte[5];
+			from.Read(decoderProperties, 0, decoderProperties.Length);
 
-			long T = 0;
-			int N, BB;
-			for (N = 0; N < 8; N++)
+			long outSize = 0;
+			int i, value;
+			for (i = 0; i < 8; i++)
 			{
-				BB = From.ReadByte();
-				if (BB < 0)
+				value = from.ReadByte();
+				if (value < 0)
 					throw new IOException();
-				T |= ((long)(byte)BB) << (8 * N);
+				outSize |= ((long)(byte)value) << (8 * i);
 			}
-			decoder.SetDecoderProperties(B);
-			long fLength = From.Length - From.Position;
-			decoder.Code(From, To, fLength, T, null);
+			decoder.SetDecoderProperties(decoderProperties);
+			long inSize = from.Length - from.Position;
+			decoder.Code(from, to, inSize, outSize, null);
 		}
 	}
 }
