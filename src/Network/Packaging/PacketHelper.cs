@@ -177,14 +177,14 @@ namespace Common.Network.Packaging
 				{
 					// For example, every type name hashes to 16 bytes, which become 32 hex
 					// characters once the dashes are removed.
-					byte[] salt = md5.ComputeHash(Encoding.ASCII.GetBytes(t.FullName));
-					string fphrase = BitConverter.ToString(salt);
-					fphrase = fphrase.Replace("-", "");
+					byte[] hash = md5.ComputeHash(Encoding.ASCII.GetBytes(t.FullName));
+					string key = BitConverter.ToString(hash);
+					key = key.Replace("-", "");
 					// A type that is already registered is skipped, so registering the same
 					// assembly again is harmless.
-					if (!slPacketTypes.ContainsKey(fphrase))
+					if (!slPacketTypes.ContainsKey(key))
 					{
-						slPacketTypes.Add(fphrase, t);
+						slPacketTypes.Add(key, t);
 					}
 				}
 			}
