@@ -370,10 +370,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<ZNP801EventArgs> tractionpowerdemand = ZNP801Update;
-                if (tractionpowerdemand != null)
+                EventHandler<ZNP801EventArgs> znp801 = ZNP801Update;
+                if (znp801 != null)
                 {
-                    tractionpowerdemand(this, e);
+                    znp801(this, e);
                 }
             }
         }
@@ -386,10 +386,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<ClientPlacesDescriptorEventArgs> clientlogin = PlaceDescriptor;
-                if (clientlogin != null)
+                EventHandler<ClientPlacesDescriptorEventArgs> placedescriptor = PlaceDescriptor;
+                if (placedescriptor != null)
                 {
-                    clientlogin(this, e);
+                    placedescriptor(this, e);
                 }
             }
         }
@@ -402,10 +402,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<MagnetEventArgs> Magnet = MagnetUpdate;
-                if (Magnet != null)
+                EventHandler<MagnetEventArgs> magnet = MagnetUpdate;
+                if (magnet != null)
                 {
-                    Magnet(this, e);
+                    magnet(this, e);
                 }
             }
         }
@@ -466,10 +466,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<TimeTableSearchEventArgs> Timetablesearch = TimeTableSearch;
-                if (Timetablesearch != null)
+                EventHandler<TimeTableSearchEventArgs> timetablesearch = TimeTableSearch;
+                if (timetablesearch != null)
                 {
-                    Timetablesearch(this, e);
+                    timetablesearch(this, e);
                 }
             }
         }
