@@ -677,12 +677,12 @@ namespace Common.Network.Sockets
 				byte[] bBuffer = new byte[1024 - 1];
 				while ( stream.Position != stream.Length )
 				{
-					int c = stream.Read( bBuffer, 0, bBuffer.Length );
-					long cp = stream.Position;
+					int count = stream.Read( bBuffer, 0, bBuffer.Length );
+					long readPosition = stream.Position;
 					stream.Position = lPosition;
-					stream.Write( bBuffer, 0, c );
+					stream.Write( bBuffer, 0, count );
 					lPosition = stream.Position;
-					stream.Position = cp;
+					stream.Position = readPosition;
 				}
 			}
 
