@@ -36,7 +36,7 @@ namespace Common.Network.Simplification
 			Buffer.BlockCopy(addressbytes, 0, buffer, 0, addressbytes.Length);
 			Buffer.BlockCopy(portbytes, 0, buffer, addressbytes.Length, portbytes.Length);
 
-			Whip(ref (buffer));
+			Whip(ref buffer);
 
 			result = Helpers.Base32.ToBase32String(buffer);
 
@@ -93,7 +93,7 @@ namespace Common.Network.Simplification
 				Byte[] buffer = Helpers.Base32.FromBase32String(connectNumber);
 				if (buffer.Length == 6)
 				{
-					Whip(ref(buffer));
+					Whip(ref buffer);
 					
 					Byte[] addressbytes = new Byte[4];
 					Byte[] portbytes = new Byte[2];

@@ -840,7 +840,7 @@ namespace Common.Network.Sockets
 		{
 			if ( this.Disposing )
 			{
-				throw new ObjectDisposedException( "" + GetType().Name + "" );
+				throw new ObjectDisposedException( GetType().Name );
 			}
 
 			byte[] baReceived = null;
@@ -945,7 +945,7 @@ namespace Common.Network.Sockets
 		{
 			if ( this.Disposing )
 			{
-				throw new ObjectDisposedException( "" + GetType().Name + "" );
+				throw new ObjectDisposedException( GetType().Name );
 			}
 
 			if ( buffer == null )

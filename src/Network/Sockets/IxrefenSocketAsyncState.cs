@@ -73,10 +73,8 @@ namespace Common.Network.Sockets
 		public IxrefenSocketAsyncState( int buffersize )
 		{
 			this.bufferSize = buffersize;
-			// bufferSize - 1 + 1 equals bufferSize, so both buffers hold exactly buffersize bytes;
-			// 4095 gives 4095.
-			this.bytesIncomingBuffer = new byte[this.bufferSize - 1 + 1];
-			this.bytesOutgoingBuffer = new byte[this.bufferSize - 1 + 1];
+			this.bytesIncomingBuffer = new byte[this.bufferSize];
+			this.bytesOutgoingBuffer = new byte[this.bufferSize];
 			// This is only an initial capacity; the streams grow as data is queued.
 			this.incomingStream = new MemoryStream( this.bufferSize );
 			this.outgoingStream = new MemoryStream( this.bufferSize );
