@@ -13,8 +13,8 @@ namespace Common.Network.Broadcast
 
 		public new IxrefenSocketState SocketState
 		{
-			get { return (IxrefenSocketState)(int)base.SocketState; }
-			set { base.SocketState = (Common.Network.Sockets.IxrefenSocketState)(int)value; }
+			get { return (IxrefenSocketState)base.SocketState; }
+			set { base.SocketState = (Common.Network.Sockets.IxrefenSocketState)value; }
 		}
 	}
 }

@@ -2,7 +2,7 @@ namespace Common.Network.Sockets
 {
     /// <summary>
     /// Same names and numbers as the Broadcast namespace's IxrefenSocketState, but a separate type.
-    /// Converting between them needs a cast through int.
+    /// Converting between them needs a cast.
     /// </summary>
     public enum IxrefenSocketState
     {
