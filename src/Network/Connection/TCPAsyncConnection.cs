@@ -272,8 +272,7 @@ namespace Common.Network.Connection
         {
             get
             {
-                TCPConnectionState state = this.State;
-                return state == TCPConnectionState.Connected;
+                return this.State == TCPConnectionState.Connected;
             }
         }
 
@@ -303,8 +302,7 @@ namespace Common.Network.Connection
         {
             get
             {
-                TCPConnectionState state = this.State;
-                return state == TCPConnectionState.Disconnected;
+                return this.State == TCPConnectionState.Disconnected;
             }
         }
 
@@ -318,8 +316,7 @@ namespace Common.Network.Connection
         {
             get
             {
-                TCPConnectionState state = this.State;
-                return state == TCPConnectionState.Listening;
+                return this.State == TCPConnectionState.Listening;
             }
         }
 
@@ -871,8 +868,7 @@ namespace Common.Network.Connection
         {
             get
             {
-                TCPConnectionState state = this.csState;
-                return state;
+                return this.csState;
             }
             protected set
             {
