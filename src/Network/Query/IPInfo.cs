@@ -18,8 +18,8 @@ namespace Common.Network.Query
 		public static List<IPAddress> GetIPv4Addresses(Boolean includeLocalHost)
 		{
 			String hostname = System.Net.Dns.GetHostName();
-			IPHostEntry IPHost = System.Net.Dns.GetHostEntry(hostname);
-			IPAddress[] addresses = IPHost.AddressList;
+			IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(hostname);
+			IPAddress[] addresses = hostEntry.AddressList;
 
 			List<IPAddress> result = new List<IPAddress>(addresses);
 
