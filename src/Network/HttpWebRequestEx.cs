@@ -23,12 +23,12 @@ namespace Common.Network
         /// <summary>
         /// Creates a new instance of the HttpWebRequestEx class.
         /// </summary>
-        public HttpWebRequestEx(string Address, string domain, string page)
+        public HttpWebRequestEx(string address, string domain, string page)
         {
             // Set the domain and page.
             this.domain = domain;
             
-            this.address = Address;
+            this.address = address;
 
             this.page = page;
             
