@@ -872,7 +872,7 @@ namespace Common.Network
                 String info = String.Format("Connecting to \"{0}:{1}\" ", netClient.Address, netClient.Port);
 
                 // 10054 means the remote host forcibly closed the connection.
-                if (e.SocketErrorCode == 10054) // An existing connection was forcibly closed by the remote host.
+                if (e.SocketErrorCode == (int)System.Net.Sockets.SocketError.ConnectionReset) // An existing connection was forcibly closed by the remote host.
                 {
                     info += "was aborted";
                 }
@@ -920,7 +920,7 @@ namespace Common.Network
             String info = String.Format("Connection to \"{0}:{1}\" ", netClient.Address, netClient.Port);
             // Code 10054 and code -1 are logged as an ordinary close. Only other error codes are
             // reported as an abort with their number.
-            if (e.HasError && (e.SocketErrorCode != 10054) && (e.SocketErrorCode != -1))
+            if (e.HasError && (e.SocketErrorCode != (int)System.Net.Sockets.SocketError.ConnectionReset) && (e.SocketErrorCode != -1))
             {
                 // 10054: An existing connection was forcibly closed by the remote host.
                 info += "was aborted, error code: " + e.SocketErrorCode + ".";

@@ -751,7 +751,7 @@ namespace Common.Network
             string msg = string.Format("Client ({0}) has disconnected", client.Address);
             // Socket error 10054 (connection reset by peer) is treated as an ordinary disconnect,
             // so it is not logged as an error. A code of -1 also means no code is logged.
-            if (e.HasError && e.SocketErrorCode != -1 && e.SocketErrorCode != 10054)
+            if (e.HasError && e.SocketErrorCode != -1 && e.SocketErrorCode != (int)System.Net.Sockets.SocketError.ConnectionReset)
             {
                 msg += string.Format(", Error Code: {0} Message: {1}", e.SocketErrorCode, e.Message);
             }
