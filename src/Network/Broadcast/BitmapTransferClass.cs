@@ -21,13 +21,13 @@ namespace Common.Network.Broadcast
 				Image bitmap = null;
 				if (this.byBuffer != null)
 				{
-					MemoryStream msTo = new MemoryStream(this.byBuffer);
+					MemoryStream msEncoded = new MemoryStream(this.byBuffer);
 					MemoryStream msDecoded = new MemoryStream();
 					msDecoded.Seek(0, SeekOrigin.Begin);
 					try
 					{
 						//Decompress data:
-						IxrefenSevenZip.Decode(msTo, msDecoded);
+						IxrefenSevenZip.Decode(msEncoded, msDecoded);
 						msDecoded.Seek(0, SeekOrigin.Begin);
 						using (Image decoded = Image.FromStream(msDecoded))
 						{
@@ -36,7 +36,7 @@ namespace Common.Network.Broadcast
 					}
 					finally
 					{
-						msTo.Close();
+						msEncoded.Close();
 						msDecoded.Close();
 					}
 				}
@@ -44,17 +44,17 @@ namespace Common.Network.Broadcast
 			}
 			set
 			{
-				using (MemoryStream streamTo = new MemoryStream())
+				using (MemoryStream streamImage = new MemoryStream())
 				{
-					using (MemoryStream streamDecoded = new MemoryStream())
+					using (MemoryStream streamEncoded = new MemoryStream())
 					{
-						value.Save(streamTo, ImageFormat.Png);
-						streamTo.Seek(0, SeekOrigin.Begin);
+						value.Save(streamImage, ImageFormat.Png);
+						streamImage.Seek(0, SeekOrigin.Begin);
 						//Compress Data:
-						IxrefenSevenZip.Encode(streamTo, streamDecoded);
-						this.byBuffer = streamDecoded.ToArray();
-						streamDecoded.Close();
-						streamTo.Close();
+						IxrefenSevenZip.Encode(streamImage, streamEncoded);
+						this.byBuffer = streamEncoded.ToArray();
+						streamEncoded.Close();
+						streamImage.Close();
 					}
 				}
 			}
