@@ -370,10 +370,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<ZNP801EventArgs> tractionpowerdemand = ZNP801Update;
-                if (tractionpowerdemand != null)
+                EventHandler<ZNP801EventArgs> znp801 = ZNP801Update;
+                if (znp801 != null)
                 {
-                    tractionpowerdemand(this, e);
+                    znp801(this, e);
                 }
             }
         }
@@ -386,10 +386,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<ClientPlacesDescriptorEventArgs> clientlogin = PlaceDescriptor;
-                if (clientlogin != null)
+                EventHandler<ClientPlacesDescriptorEventArgs> placedescriptor = PlaceDescriptor;
+                if (placedescriptor != null)
                 {
-                    clientlogin(this, e);
+                    placedescriptor(this, e);
                 }
             }
         }
@@ -402,10 +402,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<MagnetEventArgs> Magnet = MagnetUpdate;
-                if (Magnet != null)
+                EventHandler<MagnetEventArgs> magnet = MagnetUpdate;
+                if (magnet != null)
                 {
-                    Magnet(this, e);
+                    magnet(this, e);
                 }
             }
         }
@@ -466,10 +466,10 @@ namespace Common.Network
         {
             if (e != null)
             {
-                EventHandler<TimeTableSearchEventArgs> Timetablesearch = TimeTableSearch;
-                if (Timetablesearch != null)
+                EventHandler<TimeTableSearchEventArgs> timetablesearch = TimeTableSearch;
+                if (timetablesearch != null)
                 {
-                    Timetablesearch(this, e);
+                    timetablesearch(this, e);
                 }
             }
         }
@@ -751,7 +751,7 @@ namespace Common.Network
             string msg = string.Format("Client ({0}) has disconnected", client.Address);
             // Socket error 10054 (connection reset by peer) is treated as an ordinary disconnect,
             // so it is not logged as an error. A code of -1 also means no code is logged.
-            if (e.HasError && e.SocketErrorCode != -1 && e.SocketErrorCode != 10054)
+            if (e.HasError && e.SocketErrorCode != -1 && e.SocketErrorCode != (int)System.Net.Sockets.SocketError.ConnectionReset)
             {
                 msg += string.Format(", Error Code: {0} Message: {1}", e.SocketErrorCode, e.Message);
             }
